@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine: Debug, PlayerPrefs, Application, Screen, Resources, TextAsset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) => Write(message == null ? "Null" : message.ToString());
+        public static void LogWarning(object message) => Log(message);
+        public static void LogError(object message) => Log(message);
+        public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message);
+        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args));
+
+        static void Write(string line)
+        {
+            Console.Out.WriteLine(line);
+            lock (StandIn.Logs) StandIn.Logs.Add(line);
+        }
+    }
+
+    /// <summary>Kept in memory for the run.</summary>
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static void SetInt(string key, int value) => values[key] = value;
+        public static void SetFloat(string key, float value) => values[key] = value;
+        public static void SetString(string key, string value) => values[key] = value;
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) => values.Remove(key);
+        public static void DeleteAll() => values.Clear();
+        public static void Save() { }
+    }
+
+    public static class Application
+    {
+        /// <summary>The Assets folder; the host sets it.</summary>
+        public static string dataPath { get; set; }
+        public static string identifier { get; set; } = "com.standin.game";
+        public static string bundleIdentifier { get => identifier; set => identifier = value; }
+
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 720;
+        public static int height { get; set; } = 1280;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class Resources
+    {
+        /// <summary>The TextAsset for path + ".txt" in any folder named Resources under Application.dataPath, or null.</summary>
+        public static Object Load(string path)
+        {
+            var file = Directory.EnumerateDirectories(Application.dataPath, "Resources", SearchOption.AllDirectories)
+                .OrderBy(d => d, StringComparer.Ordinal)
+                .Select(d => Path.Combine(d, path + ".txt"))
+                .FirstOrDefault(File.Exists);
+            return file == null ? null : new TextAsset(File.ReadAllText(file));
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+
+        public string text { get; }
+        public override string ToString() => text;
+    }
+}

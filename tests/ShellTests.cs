@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class ShellTests
+{
+    [Fact]
+    public void ShellLoadsConfigurationAndOpensMap()
+    {
+        Host.Start("Shell", TestAssets.Copy());
+        Assert.True(Host.Find("StartMenu").activeSelf);
+        var selector = Host.Find("ProjectSelector").GetComponent<ProjectSelector>();
+        Assert.Equal("Bubble Pop", selector.ProductName);
+        Assert.Equal(12, selector.VersionCode);
+        Assert.NotNull(selector.GetComponent<BubbleShooter.BubbleShooterOverrideEvents>());
+        Host.Exec("frames 55");
+        Assert.Null(GameObject.Find("RateUs"));
+        Host.Exec("frames 10");
+        Assert.Null(Host.Find("StartMenu"));
+        Assert.NotNull(Host.Find("ProjectSelector"));
+    }
+}
