@@ -160,6 +160,7 @@ public static class Host
     {
         if (type == typeof(string)) return value;
         if (type.IsEnum) return Enum.Parse(type, value, true);
+        if (type == typeof(LayerMask)) return (LayerMask)int.Parse(value);
         if (type == typeof(GameObject)) return Require(value);
         if (typeof(Component).IsAssignableFrom(type)) return Require(value).GetComponent(type);
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
@@ -187,7 +188,8 @@ public static class Host
     static string Show(object value)
     {
         if (value == null || value is UnityEngine.Object o && o == null) return "null";
-        if (value is UnityEngine.Object obj) return obj.name;
+        if (value is UnityEngine.Object obj) return string.IsNullOrEmpty(obj.name) ? obj.GetType().Name : obj.name;
+        if (value is LayerMask mask) return mask.value.ToString();
         if (value is string s) return "\"" + s + "\"";
         if (value is IEnumerable list)
         {

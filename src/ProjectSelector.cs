@@ -150,6 +150,8 @@ public class ProjectSelector : MonoBehaviour
 
     public static void SetUpProject()
     {
+        MoveConfig(instance.ProjectId.ToString());
+        ChangePackageApplovin();
     }
 
     /// <summary>
@@ -213,6 +215,11 @@ public class ProjectSelector : MonoBehaviour
 
     public static void CopyLevels()
     {
+        string[] folders = { null, "/JsonBubbles/", "/JsonBlockBlast/", "/BrickShooter/JsonBrickShooter/", "/JsonMatchThreeA/" };
+        if (instance.CurrentGameType != GameType.NON)
+        {
+            CopyAll(new DirectoryInfo(Application.dataPath + folders[(int)instance.CurrentGameType]), new DirectoryInfo(Application.dataPath + "/Resources/Json/"));
+        }
     }
 
     /// <summary>
@@ -475,6 +482,7 @@ public class ProjectSelector : MonoBehaviour
             UnityEngine.Debug.LogError("GAME TYPE IS NON!!!!");
             return;
         }
+        Build(UnityEditor.AndroidTargetDevice.ARMv7, "_arm.apk");
     }
 
     public static void AndroidBuildx86()
@@ -484,7 +492,7 @@ public class ProjectSelector : MonoBehaviour
             UnityEngine.Debug.LogError("GAME TYPE IS NON!!!!");
             return;
         }
-
+        Build(UnityEditor.AndroidTargetDevice.x86, "_x86.apk");
     }
 
     public static void AndroidBuildBoth()
@@ -494,8 +502,13 @@ public class ProjectSelector : MonoBehaviour
             UnityEngine.Debug.LogError("GAME TYPE IS NON!!!!");
             return;
         }
+        Build(UnityEditor.AndroidTargetDevice.FAT, ".apk");
+    }
 
-
+    static void Build(UnityEditor.AndroidTargetDevice device, string finish)
+    {
+        UnityEditor.PlayerSettings.Android.targetDevice = device;
+        UnityEditor.BuildPipeline.BuildPlayer(UnityEditor.EditorBuildSettings.scenes, GetPathApk(finish), UnityEditor.BuildTarget.Android, UnityEditor.BuildOptions.None);
     }
 
     /// <summary>

@@ -14,14 +14,18 @@ public class SaveAndReadFromFile : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads Resources/Json/level&lt;wantedLevel&gt;; path is not used. Returns the string "null"
-    /// when the asset is missing, which LoadWithString checks for.
+    /// Reads path + level&lt;wantedLevel&gt;.txt; without a path, Resources/Json/level&lt;wantedLevel&gt;.
+    /// Returns the string "null" when the file is missing, which LoadWithString checks for.
     /// </summary>
     public static string ReadFile(int wantedLevel, string path)
     {
         string ret = "null";
         try
         {
+            if (!string.IsNullOrEmpty(path))
+            {
+                return System.IO.File.ReadAllText(path + "level" + wantedLevel + ".txt");
+            }
            var io = Resources.Load("Json/level"+wantedLevel) as TextAsset;
             if(io == null)
             {
@@ -38,5 +42,6 @@ public class SaveAndReadFromFile : MonoBehaviour
     public void WritingToFile(string level, string json, string path)
     {
         var file = "level" + level + ".txt";
+        System.IO.File.WriteAllText(path + file, json);
     }
 }

@@ -9,7 +9,7 @@ public Texture2D source;
 public Texture2D mask;
 
 void Start () {
-
+	GetTexture();
 }
 
 void GetTexture()

@@ -15,9 +15,11 @@ public class ShellTests
         Assert.Equal(12, selector.VersionCode);
         Assert.NotNull(selector.GetComponent<BubbleShooter.BubbleShooterOverrideEvents>());
         Host.Exec("frames 55");
-        Assert.Null(GameObject.Find("RateUs"));
+        Assert.Null(Host.Find("Audio"));
         Host.Exec("frames 10");
         Assert.Null(Host.Find("StartMenu"));
         Assert.NotNull(Host.Find("ProjectSelector"));
+        Assert.NotNull(Host.Find("Canvas/CurrencyPanel"));
+        Assert.Same(Host.Find("Audio").GetComponent<Audio>(), Audio.instance);
     }
 }
