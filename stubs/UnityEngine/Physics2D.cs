@@ -40,8 +40,14 @@ namespace UnityEngine
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0)
                     continue;
                 Vector2[] poly = c.WorldPath();
-                if (poly.Length < 3 || Contains(poly, origin))
+                if (poly.Length < 3)
                     continue;
+                // As Unity's default (queries start in colliders): a ray starting inside hits at distance 0.
+                if (Contains(poly, origin))
+                {
+                    hits.Add(new RaycastHit2D { collider = c, point = origin, normal = -d, distance = 0 });
+                    continue;
+                }
                 float best = distance;
                 Vector2 edge = Vector2.zero;
                 bool found = false;

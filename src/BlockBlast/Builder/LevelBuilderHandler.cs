@@ -166,9 +166,9 @@ namespace BlockBlast.Builder
                 var M = int.Parse(json[i]["M"]);
                 for (int j = 0; j < instance.AllCells.Count; j++)
                 {
-                    if (instance.AllCells[i].IndexX == X && instance.AllCells[i].IndexY == Y)// found him
+                    if (instance.AllCells[j].IndexX == X && instance.AllCells[j].IndexY == Y)// found him
                     {
-                        instance.AllCells[i].MainType = M;
+                        instance.AllCells[j].MainType = M;
                         instance.AllCells[j].SetGraphics();
                     }
                 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using BlockBlast;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -132,9 +133,9 @@ namespace MatchThree.Builder
 
                 for (int j = 0; j < instance.AllCells.Count; j++)
                 {
-                    if (instance.AllCells[i].IndexX == x && instance.AllCells[i].IndexY == y)
+                    if (instance.AllCells[j].IndexX == x && instance.AllCells[j].IndexY == y)
                     {
-                        instance.AllCells[i].MainType = m;
+                        instance.AllCells[j].MainType = m;
                         instance.AllCells[j].SetGraphics();
                     }
                 }

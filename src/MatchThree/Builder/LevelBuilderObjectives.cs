@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BlockBlast;
 using UnityEngine;
 using UnityEngine.UI;
 
