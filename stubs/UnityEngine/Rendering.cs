@@ -101,7 +101,6 @@ namespace UnityEngine
     {
     }
 
-    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text = "";

@@ -17,10 +17,10 @@ namespace UnityEngine
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour owner, string method, float at, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour owner, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         static string pendingScene;
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         internal static bool mouseHeld, mouseDown, mouseUp;
         internal static Vector3 mouse;
         internal static int frame;
@@ -30,7 +30,7 @@ namespace UnityEngine
             foreach (var go in objects.ToList()) Kill(go, false);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             pendingScene = null; Loading = false;
-            keys.Clear(); keysDown.Clear(); keysUp.Clear();
+            keys.Clear();
             mouseHeld = mouseDown = mouseUp = false; mouse = Vector3.zero;
             frame = 0;
             Time.time = Time.fixedTime = 0; Time.timeScale = 1; Time.deltaTime = 1f / 60; Time.fixedDeltaTime = 0.02f;
@@ -125,7 +125,7 @@ namespace UnityEngine
             {
                 c.onEnabled = false;
                 Call(c, "OnDisable");
-                if (!c.gameObject.activeInHierarchy && c is MonoBehaviour mb) StopCoroutines(mb, null);
+                if (!c.gameObject.activeInHierarchy && c is MonoBehaviour mb) StopCoroutines(mb);
             }
         }
 
@@ -168,10 +168,9 @@ namespace UnityEngine
             Time.deltaTime = dt;
             foreach (var c in AllComponents<Component>().ToList()) if (c.started) Call(c, "Update");
             RunCoroutines(co => co.yieldFrame < frame && (co.waitFor == null || co.waitFor is WaitForSeconds && Time.time >= co.resumeAt - 1e-6f
-                || co.waitFor is Coroutine w && w.done || co.waitFor is CustomYieldInstruction y && !y.keepWaiting));
+                || co.waitFor is Coroutine w && w.done));
             RunInvokes();
             foreach (var c in AllComponents<Component>().ToList()) if (c.started) Call(c, "LateUpdate");
-            RunCoroutines(co => co.waitFor is WaitForEndOfFrame);
             EndOfFrame();
         }
 
@@ -183,7 +182,7 @@ namespace UnityEngine
                 DestroyNow(d.obj);
             }
             objects.RemoveAll(g => g.destroyed);
-            keysDown.Clear(); keysUp.Clear(); mouseDown = mouseUp = false;
+            mouseDown = mouseUp = false;
             if (pendingScene != null)
             {
                 var name = pendingScene;
@@ -203,7 +202,7 @@ namespace UnityEngine
                 if (c.awoken) Call(c, "OnDestroy");
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
-                if (c is MonoBehaviour mb) StopCoroutines(mb, null);
+                if (c is MonoBehaviour mb) StopCoroutines(mb);
             }
             else if (obj != null) obj.destroyed = true;
         }
@@ -218,7 +217,7 @@ namespace UnityEngine
                 if (messages && c.awoken) Call(c, "OnDestroy");
                 c.onEnabled = false;
                 c.destroyed = true;
-                if (c is MonoBehaviour mb) StopCoroutines(mb, null);
+                if (c is MonoBehaviour mb) StopCoroutines(mb);
             }
             go.destroyed = true;
             go.transform.SetParentLocal(null);
@@ -227,7 +226,7 @@ namespace UnityEngine
         // ---- coroutines and Invoke ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, routine = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -258,7 +257,7 @@ namespace UnityEngine
                 if (co.done) return;
                 if (!more) { co.stack.Pop(); continue; }
                 var y = co.stack.Peek().Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitFor = y;
                 co.yieldFrame = frame;
                 if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
@@ -267,25 +266,15 @@ namespace UnityEngine
             co.done = true;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, object which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines)
-                if (co.owner == (object)owner && (which == null || which == co || which == co.routine)) co.done = true;
+                if (co.owner == (object)owner) co.done = true;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add((owner, method, Time.time + delay, repeat));
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == (object)owner && i.method == method);
+            invokes.Add((owner, method, Time.time + delay));
         }
 
         static void RunInvokes()
@@ -295,7 +284,6 @@ namespace UnityEngine
                 if (inv.at > Time.time + 1e-6f) continue;
                 invokes.Remove(inv);
                 if (inv.owner == null) continue;
-                if (inv.repeat > 0) invokes.Add((inv.owner, inv.method, inv.at + inv.repeat, inv.repeat));
                 Call(inv.owner, inv.method);
             }
         }
@@ -312,13 +300,11 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool held)
         {
-            if (held && keys.Add(key)) keysDown.Add(key);
-            if (!held && keys.Remove(key)) keysUp.Add(key);
+            if (held) keys.Add(key);
+            else keys.Remove(key);
         }
 
         internal static bool Key(KeyCode k) { return keys.Contains(k); }
-        internal static bool KeyDown(KeyCode k) { return keysDown.Contains(k); }
-        internal static bool KeyUp(KeyCode k) { return keysUp.Contains(k); }
     }
 
     public static class Time
@@ -328,9 +314,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = 1f / 60;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float unscaledDeltaTime { get { return 1f / 60; } }
-        public static int frameCount { get { return StandIn.frame; } }
     }
 
     public static class Input
@@ -340,17 +323,11 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && StandIn.mouseHeld; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && StandIn.mouseUp; }
         public static bool GetKey(KeyCode key) { return StandIn.Key(key); }
-        public static bool GetKeyDown(KeyCode key) { return StandIn.KeyDown(key); }
-        public static bool GetKeyUp(KeyCode key) { return StandIn.KeyUp(key); }
-        public static int touchCount { get { return 0; } }
     }
 
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space, Delete, UpArrow, DownArrow, RightArrow, LeftArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, LeftCommand, RightCommand
+        None, LeftShift, RightShift
     }
 }
 

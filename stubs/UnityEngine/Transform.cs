@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
@@ -59,7 +57,7 @@ namespace UnityEngine
             return new Vector3((d * x - b * y) / det, (-c * x + a * y) / det, sz == 0 ? 0 : (p.z - WorldZ) / sz);
         }
 
-        public Vector3 TransformDirection(Vector3 v)
+        Vector3 TransformDirection(Vector3 v)
         {
             float rad = WorldAngle * Mathf.Deg2Rad, cos = (float)Math.Cos(rad), sin = (float)Math.Sin(rad);
             return new Vector3(cos * v.x - sin * v.y, sin * v.x + cos * v.y, v.z);
@@ -97,29 +95,11 @@ namespace UnityEngine
             set { localEuler = new Vector3(value.x, value.y, value.z - (parentValue == null ? 0 : parentValue.WorldAngle)); }
         }
 
-        public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
-        public Quaternion localRotation { get { return Quaternion.Euler(localEuler); } set { localEuler = value.eulerAngles; } }
-
         public Vector3 up
         {
             get { return TransformDirection(Vector3.up); }
             set { eulerAngles = new Vector3(0, 0, Mathf.Atan2(-value.x, value.y) * Mathf.Rad2Deg); }
         }
-
-        public Vector3 right
-        {
-            get { return TransformDirection(Vector3.right); }
-            set { eulerAngles = new Vector3(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
-        }
-
-        public void Translate(Vector3 v, Space space = Space.Self)
-        {
-            position += space == Space.Self ? TransformDirection(v) : v;
-        }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 euler) { localEuler += euler; }
-        public void Rotate(float x, float y, float z) { localEuler += new Vector3(x, y, z); }
 
         public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
 
@@ -152,10 +132,6 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-        public void SetSiblingIndex(int index) { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(Math.Min(index, parentValue.children.Count), this); } }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         /// <summary>Finds a child by name, or by a path of names below this transform.</summary>
         public Transform Find(string path)
@@ -170,27 +146,14 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string path) { return Find(path); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
 
-        internal void CopyRect(RectTransform o)
-        {
-            sizeDelta = o.sizeDelta; anchorMin = o.anchorMin; anchorMax = o.anchorMax; pivot = o.pivot;
-        }
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
+        internal void CopyRect(RectTransform o) { sizeDelta = o.sizeDelta; }
     }
 
     /// <summary>Orthographic camera: the screen maps onto a box of 2 * orthographicSize world units high.</summary>
@@ -198,7 +161,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
 
         public static Camera main
         {
@@ -216,13 +178,6 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3(c.x + (p.x / Screen.width - 0.5f) * 2f * orthographicSize * aspect,
                 c.y + (p.y / Screen.height - 0.5f) * 2f * orthographicSize, c.z + p.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            var c = transform.position;
-            return new Vector3(((w.x - c.x) / (2f * orthographicSize * aspect) + 0.5f) * Screen.width,
-                ((w.y - c.y) / (2f * orthographicSize) + 0.5f) * Screen.height, w.z - c.z);
         }
     }
 }
