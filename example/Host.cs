@@ -60,7 +60,13 @@ public static class Host
         return true;
     }
 
-    public static GameObject Find(string path) { return StandIn.FindObject(path, true); }
+    /// <summary>An object by name or path of names; "name#N" picks the N-th (from 0) of several with that name.</summary>
+    public static GameObject Find(string path)
+    {
+        var at = path.LastIndexOf('#');
+        if (at < 0) return StandIn.FindObject(path, true);
+        return StandIn.FindObjects(path.Substring(0, at)).ElementAtOrDefault(int.Parse(path.Substring(at + 1)));
+    }
 
     /// <summary>Runs one command and returns what it printed.</summary>
     public static string Exec(string line)

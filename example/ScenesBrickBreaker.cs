@@ -1,4 +1,3 @@
-using System;
 using BrickBreaker;
 using UnityEngine;
 using UnityEngine.UI;

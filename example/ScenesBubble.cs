@@ -24,7 +24,7 @@ public static partial class Scenes
         var text = Art.Ui("Text", message.transform, typeof(Text)).GetComponent<Text>();
         message.SetActive(false);
 
-        var editor = Art.Go("Editor", null, typeof(SaveAndReadFromFile), typeof(BubbleShooterOverrideEvents), typeof(WebLevelsRequest),
+        var editor = Art.Go("Editor", null, typeof(SaveAndReadFromFile), typeof(WebLevelsRequest),
             typeof(LevelBuilderGrid), typeof(LevelBuilderMouseInput), typeof(RandomLevelGenerater), typeof(LevelBuilderHandler));
         editor.GetComponent<SaveAndReadFromFile>().MessegeDisplayText = text;
         var grid = editor.GetComponent<LevelBuilderGrid>();

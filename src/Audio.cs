@@ -17,7 +17,7 @@ public class Audio : MonoBehaviour
         instance = this;
     }
 
-    public bool IsMuted()
+    bool IsMuted()
     {
         return PlayerPrefs.GetInt("mute") == 1;
     }
@@ -40,7 +40,6 @@ public class Audio : MonoBehaviour
     public void MuteButton()
     {
         PlayerPrefs.SetInt("mute", IsMuted() ? 0 : 1);
-        muteButtons.RemoveAll(b => b == null);
         foreach (var button in muteButtons)
         {
             DrawButton(button);

@@ -8,7 +8,7 @@ public class WebLevelsRequest : MonoBehaviour
 {
     public static WebLevelsRequest instance;
 
-    public string Url = "http://127.0.0.1:8085/";
+    public string Url = "http://localhost:8085/";
 
     static readonly HttpClient client = new HttpClient();
 

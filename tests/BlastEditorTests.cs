@@ -11,12 +11,10 @@ public class BlastEditorTests
     const string Res = "BlockBlast/Resources/";
     static string dir;
 
-    /// <summary>Starts an editor scene on a fresh copy of the data, with the folders the editors and the bot write into.</summary>
+    /// <summary>Starts an editor scene on a fresh copy of the data (the level folders ship in it).</summary>
     static dynamic Start(string scene)
     {
         dir = TestAssets.Copy();
-        foreach (var d in new[] { "JsonBlockBlast", "JsonMatchThreeA", Res + "raw", Res + "prosseced", Res + "botcompleted/sorted/saved", Res + "readyforreview/sort" })
-            Directory.CreateDirectory(Path.Combine(dir, d));
         Host.Start(scene, dir);
         Run("frames 2");
         return Part("Editor");

@@ -120,22 +120,15 @@ public class BubbleTests
     {
         var port = new TcpListener(IPAddress.Loopback, 0);
         port.Start();
-        var url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+        var url = "http://localhost:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
         port.Stop();
         var handler = Editor();
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Program.slnx"))) root = Path.GetDirectoryName(root);
-        var server = Process.Start(new ProcessStartInfo("dotnet", $"run --project stubs/LevelServer -- {url} {assets}/server")
-            { WorkingDirectory = root, RedirectStandardOutput = true });
+        var server = Process.Start(new ProcessStartInfo("dotnet")
+            { ArgumentList = { Path.Combine(AppContext.BaseDirectory, "LevelServer.dll"), url, assets + "/server" }, RedirectStandardOutput = true });
         try
         {
             using var client = new HttpClient();
-            for (int i = 0; ; i++)
-            {
-                try { (await client.GetAsync(url + "level/1")).Dispose(); break; }
-                catch when (i < 300) { await System.Threading.Tasks.Task.Delay(100); }
-            }
-
+            Assert.StartsWith("Level server on", server.StandardOutput.ReadLine());
             Run("set Editor Url " + url);
             Write("/JsonBubbles/", 6, Level(35, "2,1,4", "2,2,4"));
             Run("set Level InputField.text 6", "click Editor OnClickLoad", "set Editor FromWeb true");
@@ -202,12 +195,14 @@ public class BubbleTests
     }
 
     [Fact]
-    public void AShotBouncesOffTheWallAndTheLastMoveWithoutAPopLoses()
+    public void AShotBouncesOffTheWallAFlatOneIsRefusedAndTheLastMoveWithoutAPopLoses()
     {
         Editor();
         Write("/JsonBubbles/", 9, Level(2, Hanging));
         Run("set User InputField.text 2", "set Level InputField.text 9", "click Editor OnClickLoad", "click Editor PlayOnclick", "frames 2");
         var game = GameHandler.instance;
+        Run("mouse 700 130", "press", "frames 2", "release", "frames 2");
+        Assert.True(game.Moves == 0 && game.CanShoot);
         Run("mouse 488 512", "press", "frames 2", "release", "frames 50");
         var balls = GameObject.FindObjectsOfType<SpriteRenderer>().Select(r => r.transform.position).ToList();
         Assert.Equal(8, balls.Count);

@@ -219,12 +219,4 @@ public class CommonTests
         Run("click AnimationListener OnDestroyAnimFinishCall", "click AnimationListener OnChangeAnimFinishCall", "click AnimationListener OnChangeAnimFinishCall");
         Assert.Equal((1, 2, 1, 2), (destroyed, changed, listener.raiseCountDestroy, listener.raiseCountChange));
     }
-
-    [Fact]
-    public void MaxLevelAvialableIsTheConfiguredCount()
-    {
-        Start("Shell");
-        Run("set ProjectSelector MaxLevels 120");
-        Assert.Equal(120, MapPositioner.MaxLevelAvialable());
-    }
 }

@@ -152,8 +152,6 @@ namespace BlockBlast
         {
             canClick = false;
             MaxMoves--;
-            if (tapped && Audio.instance != null)
-                Audio.instance.playSound("blast");
             var counter = new CounterByReferance();
             var hits = new List<Tile>(tiles);
             var boost = tiles[0].MainObject.IsBoost() ? PlayObject.PlayObjectType.Normal : BoostArea.ForGroup(tiles.Count);

@@ -184,9 +184,14 @@ namespace BubbleShooter
             if (!CanShoot || direction.y <= 0)
                 return;
 
+            // A shot too flat to reach a ball or row 1 sticks nowhere and is not taken.
+            List<Vector3> points = Trace(direction, out landCell);
+            if (landCell < 0)
+                return;
+
             CanShoot = false;
             Moves++;
-            path = Trace(direction, out landCell);
+            path = points;
 
             if (BotTest)
                 Land();

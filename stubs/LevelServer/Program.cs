@@ -5,16 +5,14 @@ using System.Net;
 using System.Text;
 
 /// <summary>
-/// Usage: LevelServer [prefix] [folder]. The prefix also comes from LEVEL_SERVER_PREFIX
-/// (default http://127.0.0.1:8085/); levels are kept as level&lt;n&gt;.txt in the folder
-/// (default "levels" beside the executable).
+/// Usage: LevelServer [prefix] [folder]: prefix default http://localhost:8085/; levels are kept as
+/// level&lt;n&gt;.txt in the folder (default "levels" beside the executable).
 /// </summary>
 public static class Program
 {
     public static void Main(string[] args)
     {
-        var prefix = args.Length > 0 ? args[0]
-            : Environment.GetEnvironmentVariable("LEVEL_SERVER_PREFIX") ?? "http://127.0.0.1:8085/";
+        var prefix = args.Length > 0 ? args[0] : "http://localhost:8085/";
         var folder = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "levels");
         Directory.CreateDirectory(folder);
 

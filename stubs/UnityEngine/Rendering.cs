@@ -86,6 +86,8 @@ namespace UnityEngine
         {
             get
             {
+                if (sprite == null)
+                    return base.bounds;
                 Vector2 size = sprite.rect.size / sprite.pixelsPerUnit;
                 Vector3 s = transform.lossyScale;
                 return new Bounds(transform.position, new Vector3(size.x * s.x, size.y * s.y, 0));

@@ -65,10 +65,16 @@ namespace UnityEngine
 
         public static GameObject FindObject(string path, bool includeInactive)
         {
+            return FindObjects(path).FirstOrDefault(go => includeInactive || go.activeInHierarchy);
+        }
+
+        /// <summary>Scene objects by name, or by a path of names, in creation order.</summary>
+        public static IEnumerable<GameObject> FindObjects(string path)
+        {
             var parts = path.Split('/');
             foreach (var go in SceneObjects())
             {
-                if (go.name != parts[parts.Length - 1] || !includeInactive && !go.activeInHierarchy) continue;
+                if (go.name != parts[parts.Length - 1]) continue;
                 var t = go.transform;
                 bool match = true;
                 for (int i = parts.Length - 2; i >= 0 && match; i--)
@@ -76,9 +82,8 @@ namespace UnityEngine
                     t = t.parent;
                     match = t != null && t.gameObject.name == parts[i];
                 }
-                if (match) return go;
+                if (match) yield return go;
             }
-            return null;
         }
 
         // ---- lifecycle ----
@@ -150,11 +155,11 @@ namespace UnityEngine
         internal static void RequestScene(string name) { pendingScene = name; }
 
         // ---- frames ----
-        /// <summary>Runs one frame of 1/60 s times Time.timeScale.</summary>
+        /// <summary>Runs one frame of 1/60 s times Time.timeScale, at most 1/3 s as Unity's maximumDeltaTime.</summary>
         public static void Step()
         {
             frame++;
-            float dt = Time.timeScale / 60f;
+            float dt = Math.Min(Time.timeScale / 60f, 1f / 3);
             Time.time += dt;
             var live = AllComponents<Component>().ToList();
             foreach (var c in live) if (!c.started && !c.destroyed) { c.started = true; Call(c, "Start"); }

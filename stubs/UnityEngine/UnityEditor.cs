@@ -22,8 +22,6 @@ namespace UnityEditor
 
     public class EditorBuildSettingsScene
     {
-        public string path;
-        public bool enabled;
     }
 
     public static class EditorBuildSettings
@@ -41,10 +39,9 @@ namespace UnityEditor
 
     public static class BuildPipeline
     {
-        public static string BuildPlayer(EditorBuildSettingsScene[] levels, string locationPathName, BuildTarget target, BuildOptions options)
+        public static void BuildPlayer(EditorBuildSettingsScene[] levels, string locationPathName, BuildTarget target, BuildOptions options)
         {
             Debug.Log("BuildPlayer " + target + " " + PlayerSettings.Android.targetDevice + " " + levels.Length + " scenes: " + locationPathName);
-            return "";
         }
     }
 }
