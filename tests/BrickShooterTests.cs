@@ -168,11 +168,26 @@ public class BrickShooterTests
     }
 
     [Fact]
+    public void GiftsAddAMoveAndABallToTheLauncher()
+    {
+        StartEditor();
+        Play(5, 9, (3, 0, Block.BlockType.BlockGift), (3, 1, Block.BlockType.BlockGift), (0, 6, Block.BlockType.BlockCollect));
+        Board.instance.GetBlock(3, 0).GetComponent<BlockGift>().giftType = BlockGift.GiftType.ExtraMove;
+        Board.instance.GetBlock(3, 1).GetComponent<BlockGift>().giftType = BlockGift.GiftType.Projectile2;
+        int shots = 0;
+        for (; shots < 6 && Board.instance.GetBlock(3, 1).lives > 0; shots++)
+            ShootUp();
+        Assert.Equal(0, Board.instance.GetBlock(3, 0).lives);
+        Assert.Equal(9 - shots + 1, GameHandler.instance.Moves);
+        Assert.Equal(4, Shooter.instance.Projectiles.Count);
+    }
+
+    [Fact]
     public void BotPlaysEachLevelTenTimesAndWritesTheAverageMoves()
     {
         StartEditor();
         foreach (var level in new[] { 5, 6 })
-            System.IO.File.WriteAllText(File(level), "{\"board\":{\"75\":{\"X\":\"3\",\"Y\":\"0\",\"M\":\"9\"}},\"rules\":{\"moves\":\"30\"}}");
+            System.IO.File.Copy(File(1), File(level));
         Run("set Bot active true", "set Editor BotLevelStart 5", "set Editor BotLevelCount 1", "click Bot BotPlay");
         for (int i = 0; i < 300 && !StandIn.Logs.Contains("BOT Finish "); i++)
             Run("seconds 1");

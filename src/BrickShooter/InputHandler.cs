@@ -41,8 +41,7 @@ namespace BrickShooter
 
 		bool CanShootAt(Vector3 position)
 		{
-			return Shooter.instance.CanShoot && Board.instance.Finish && !GameHandler.instance.IsOver
-				&& position.y >= GetLowestShootY();
+			return Shooter.instance.CanShoot && Board.instance.Finish && position.y >= GetLowestShootY();
 		}
 
 		public void OnMouseUp(Vector3 position)

@@ -58,9 +58,10 @@ namespace UnityEngine
                     if (Mathf.Abs(den) < 1e-9f)
                         continue;
                     float t = Cross(ao, e) / den, s = Cross(ao, d) / den;
-                    if (t >= 0 && t <= best && s >= 0 && s <= 1)
+                    // A start on the outline (t a rounding error below 0) hits at distance 0, as a start inside does.
+                    if (t >= -1e-4f && t <= best && s >= 0 && s <= 1)
                     {
-                        best = t;
+                        best = Mathf.Max(t, 0);
                         edge = e;
                         found = true;
                     }
