@@ -5,8 +5,8 @@ using System.Text;
 namespace SimpleJSON
 {
     /// <summary>
-    /// A JSON value. Reading a missing key gives a node that stands for it: it equals null, its
-    /// Value is "", and assigning to it (or to a key under it) creates it in its parents.
+    /// A JSON value. Reading a missing key gives a node that stands for it: its Value is "",
+    /// and assigning to it (or to a key under it) creates it in its parents.
     /// </summary>
     public class JSONNode
     {
@@ -45,30 +45,6 @@ namespace SimpleJSON
         public static implicit operator string(JSONNode d)
         {
             return d is null ? null : d.Value;
-        }
-
-        public static bool operator ==(JSONNode a, object b)
-        {
-            if (b == null)
-            {
-                return a is null || a is JSONLazy;
-            }
-            return ReferenceEquals(a, b);
-        }
-
-        public static bool operator !=(JSONNode a, object b)
-        {
-            return !(a == b);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return this == obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
         }
 
         public override string ToString()

@@ -1,15 +1,12 @@
 // Stand-in for the Unity engine: rendering data (textures, sprites, materials, meshes, renderers); nothing is drawn.
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         private readonly Color[] pixels;
+
+        public int width { get; }
+        public int height { get; }
 
         public Texture2D(int width, int height)
         {
@@ -29,15 +26,12 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Texture2D texture { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public Bounds bounds => new Bounds((rect.size * 0.5f - pivot) / pixelsPerUnit, rect.size / pixelsPerUnit);
 
         private Sprite() { }
 
-        // pivot is given normalised (0.5, 0.5 = centre) and kept in pixels, as in Unity.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
         {
-            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
         }
     }
 
@@ -68,9 +62,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material material;
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -79,7 +71,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
 
         // The sprite's size in units times lossyScale, centred on the transform.
         public override Bounds bounds
@@ -106,6 +97,5 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine
         public static void Log(object message) => Write(message == null ? "Null" : message.ToString());
         public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) => Log(message);
-        public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message);
-        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args));
 
         static void Write(string line)
         {
@@ -24,26 +22,18 @@ namespace UnityEngine
     /// <summary>Kept in memory for the run.</summary>
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly Dictionary<string, int> values = new Dictionary<string, int>();
 
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static void SetString(string key, string value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-        public static void Save() { }
     }
 
     public static class Application
     {
         /// <summary>The Assets folder; the host sets it.</summary>
         public static string dataPath { get; set; }
-        public static string identifier { get; set; } = "com.standin.game";
-        public static string bundleIdentifier { get => identifier; set => identifier = value; }
+        public static string bundleIdentifier { get; set; } = "com.standin.game";
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
@@ -52,13 +42,12 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 720;
         public static int height { get; set; } = 1280;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Resources
