@@ -233,6 +233,15 @@ public class BubbleTests
         Assert.Equal(((int)(max - (max - min) * 0.2f)).ToString(), after["s3"].Value);
         Assert.Equal("1-0", after["g"]["3"]["1"].Value);
         Assert.False(File.Exists(assets + "/Resources/JsonBblAfterBot/level58.txt"));
+
+        // A level played by hand afterwards is a plain reload: no targets written, no bot test.
+        Write("/JsonBubbles/", 3, Level(20, Hanging));
+        Run("set Level InputField.text 3", "click Editor OnClickLoad", "click Editor PlayOnclick", "frames 2",
+            "mouse 360 900", "press", "frames 2", "release", "frames 40");
+        Assert.Equal("won level 3 moves 1 score 50", StandIn.Logs.Last());
+        Assert.False(File.Exists(assets + "/Resources/JsonBblAfterBot/level3.txt"));
+        Assert.False(GameHandler.BotTest);
+        Assert.Equal(1, LevelBuilderGrid.instance.GetCell(5, 2).MainType);
     }
 
     [Fact]

@@ -321,7 +321,11 @@ namespace BubbleShooter
             if (BotTest)
                 BotHandler.instance.OnFinishPlay(Moves, Score);
             else if (Editor)
+            {
+                // A game played by hand leaves no bot results for the editor to evaluate.
+                BotHandler.BotMoves = null;
                 SceneManager.LoadScene("BubbleShooterBuilder");
+            }
         }
     }
 }
