@@ -33,12 +33,14 @@ public static class Host
         }
     }
 
-    /// <summary>Resets the engine stand-in, points Application.dataPath at the assets and loads the scene.</summary>
+    /// <summary>Resets the engine stand-in, points Application.dataPath at the assets, lists the scenes for the build and loads the scene.</summary>
     public static void Start(string scene, string assets = null)
     {
         StandIn.Reset();
         Application.dataPath = Path.GetFullPath(assets ?? SourceFolder());
         StandIn.SceneBuilder = BuildScene;
+        UnityEditor.EditorBuildSettings.scenes = typeof(Scenes).GetMethods(BindingFlags.Public | BindingFlags.Static)
+            .Select(m => new UnityEditor.EditorBuildSettingsScene { path = m.Name }).ToArray();
         StandIn.LoadScene(scene);
     }
 

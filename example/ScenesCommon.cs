@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
     /// <summary>The shared ReferanceHandler: blank sprites and a ScoreText prefab.</summary>
-    public static void AddReferanceHandler()
+    internal static void AddReferanceHandler()
     {
         var refs = Art.Go("ReferanceHandler", null, typeof(ReferanceHandler)).GetComponent<ReferanceHandler>();
         refs.EditorEmpty = Art.Blank(); refs.Box = Art.Blank(); refs.IceBlock = Art.Blank(); refs.JellyFrame = Art.Blank();

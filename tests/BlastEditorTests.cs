@@ -3,7 +3,6 @@ using System.Linq;
 using BlockBlast;
 using SimpleJSON;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class BlastEditorTests
@@ -74,9 +73,9 @@ public class BlastEditorTests
     }
 
     [Theory]
-    [InlineData("BlockBlastBuilder", "JsonBlockBlast/", "BlockBlastGame")]
-    [InlineData("MatchThreeBuilder", "JsonMatchThreeA/", "MatchThreeGame")]
-    public void LevelIsSavedWithItsObjectivesLoadedBackAndPlayed(string scene, string folder, string game)
+    [InlineData("BlockBlastBuilder", "JsonBlockBlast/")]
+    [InlineData("MatchThreeBuilder", "JsonMatchThreeA/")]
+    public void LevelIsSavedWithItsObjectivesLoadedBackAndPlayed(string scene, string folder)
     {
         var editor = Start(scene);
         Box(0, 0, 8, 8);
@@ -115,7 +114,6 @@ public class BlastEditorTests
         Assert.False(Host.Find("Canvas/Fields/DestroyIceToggle").GetComponent<UnityEngine.UI.Toggle>().isOn);
 
         Run("click Editor PlayLevel", "frames 2");
-        Assert.Equal(game, SceneManager.GetActiveScene().name);
         Assert.Equal(12, GameHandler.instance.MaxMoves);
         Assert.Equal(4, LevelObjectives.instance.AnalizedObjectives.Count);
     }

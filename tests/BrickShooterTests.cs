@@ -59,6 +59,12 @@ public class BrickShooterTests
         Run("mouse 360 1000", "press", "frames 2", "release", "seconds 4");
     }
 
+    /// <summary>The game has logged its result.</summary>
+    static bool Over()
+    {
+        return StandIn.Logs.Any(l => l.StartsWith("BrickShooter level "));
+    }
+
     [Fact]
     public void EditorSelectsSetsTypesSavesAndLoads()
     {
@@ -122,9 +128,8 @@ public class BrickShooterTests
         Assert.True(game.Score > 0);
         var upper = Board.instance.GetBlock(3, 1);
         Assert.Equal(upper.lives.ToString(), upper.GetComponentInChildren<TextMesh>().text);
-        for (int i = 0; i < 3 && !game.IsOver; i++)
+        for (int i = 0; i < 3 && !Over(); i++)
             ShootUp();
-        Assert.True(game.IsOver);
         Assert.Equal(0, game.collectBlocks);
         Assert.Contains(StandIn.Logs, l => l.StartsWith("BrickShooter level 5 won"));
         Assert.Equal(1, PlayerPrefs.GetInt("lstgmwn"));
@@ -137,7 +142,6 @@ public class BrickShooterTests
         Play(5, 1, (3, 8, Block.BlockType.BlockCollect));
         PlayerPrefs.SetInt("lstgmwn", 1);
         ShootUp();
-        Assert.True(GameHandler.instance.IsOver);
         Assert.Contains(StandIn.Logs, l => l.StartsWith("BrickShooter level 5 lost"));
         Assert.Equal(0, PlayerPrefs.GetInt("lstgmwn"));
     }
@@ -147,7 +151,7 @@ public class BrickShooterTests
     {
         StartEditor();
         Play(5, 5, (3, 0, Block.BlockType.Block));
-        for (int i = 0; i < 4 && !GameHandler.instance.IsOver; i++)
+        for (int i = 0; i < 4 && !Over(); i++)
             ShootUp();
         Assert.True(GameHandler.instance.Score >= GameHandler.instance.maxScore);
         Assert.Contains(StandIn.Logs, l => l.StartsWith("BrickShooter level 5 won"));

@@ -185,7 +185,7 @@ public class BubbleTests
 
         Run("mouse 360 900", "press", "frames 2", "release", "frames 20");
         Assert.Equal(1, game.Moves);
-        Assert.Equal(7, GameObject.FindObjectsOfType<SpriteRenderer>().Length);
+        Assert.Equal(7, StandIn.AllComponents<SpriteRenderer>().Count());
         Run("frames 15");
         Assert.Equal(("50", "19"), (game.ScoreText.text, game.MovesText.text));
         Assert.Equal("won level 8 moves 1 score 50", StandIn.Logs.Last());
@@ -204,7 +204,7 @@ public class BubbleTests
         Run("mouse 700 130", "press", "frames 2", "release", "frames 2");
         Assert.True(game.Moves == 0 && game.CanShoot);
         Run("mouse 488 512", "press", "frames 2", "release", "frames 50");
-        var balls = GameObject.FindObjectsOfType<SpriteRenderer>().Select(r => r.transform.position).ToList();
+        var balls = StandIn.AllComponents<SpriteRenderer>().Select(r => r.transform.position).ToList();
         Assert.Equal(8, balls.Count);
         Assert.Contains(balls, p => Vector3.Distance(p, new Vector3(2, 4.075f)) < 0.01f);
         Run("press", "frames 2", "release", "frames 50");

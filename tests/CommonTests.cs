@@ -68,6 +68,8 @@ public class CommonTests
         var manifest = File.ReadAllText(Path.Combine(assets, "Plugins", "Android", "AndroidManifest.xml"));
         Assert.Contains("package=\"com.x.other\">", manifest);
         Assert.DoesNotContain("com.company.game", manifest);
+        Run("seconds 1.1", "click Canvas/RateUs RateUsOnClick");
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.x.other", StandIn.Logs);
     }
 
     [Fact]
@@ -91,7 +93,7 @@ public class CommonTests
         Run("set ProjectSelector CurrentGameType NON", "click ProjectSelector AndroidBuildArm");
         Assert.Equal(new[] { "GAME TYPE IS NON!!!!" }, StandIn.Logs);
         Run("set ProjectSelector CurrentGameType BrickShooter", "click ProjectSelector AndroidBuildx86");
-        Assert.Equal("BuildPlayer Android x86 0 scenes: /Users/peldenor/Desktop/builds/Android/0/Bubble_Pop_V12_x86.apk", StandIn.Logs.Last());
+        Assert.Equal("BuildPlayer Android x86 13 scenes: /Users/peldenor/Desktop/builds/Android/0/Bubble_Pop_V12_x86.apk", StandIn.Logs.Last());
     }
 
     [Fact]
@@ -126,7 +128,7 @@ public class CommonTests
         Run("click Canvas/RateUs RateUsOnClick", "click Canvas/RateUs RateUsOnClick");
         Assert.Equal(50, PlayerPrefs.GetInt("cur"));
         Assert.Equal(1, PlayerPrefs.GetInt("urgm"));
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=" + Application.bundleIdentifier, StandIn.Logs);
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.company.game", StandIn.Logs);
         Assert.Equal("50", Host.Find("Canvas/CurrencyText").GetComponent<Text>().text);
         Assert.Equal("50", Host.Find("Canvas/CurrencyPanel/Amount").GetComponent<Text>().text);
     }

@@ -24,7 +24,6 @@ namespace BrickShooter
 		public int maxScore;
 		public int Score;
 		public int Moves;
-		public bool IsOver;
 		public Text MovesText, ScoreText;
 
 		private bool collectLevel;
@@ -150,7 +149,6 @@ namespace BrickShooter
 
 		void OnFinish(bool win)
 		{
-			IsOver = true;
 			PlayerPrefs.SetInt("lstgmwn", win ? 1 : 0);
 			Debug.Log("BrickShooter level " + LevelNumber + (win ? " won" : " lost") + ", score " + Score + ", moves left " + Moves);
 			if (Bot.IsActive())

@@ -124,11 +124,6 @@ namespace UnityEngine
             var go = target is Component c ? c.gameObject : target as GameObject;
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return StandIn.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
-        }
     }
 
     public sealed class GameObject : Object

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace UnityEngine
 {
@@ -33,7 +34,11 @@ namespace UnityEngine
     {
         /// <summary>The Assets folder; the host sets it.</summary>
         public static string dataPath { get; set; }
-        public static string bundleIdentifier { get; set; } = "com.standin.game";
+        /// <summary>The player settings' id, which this project sets as the package of Plugins/Android/AndroidManifest.xml.</summary>
+        public static string bundleIdentifier
+        {
+            get { return XDocument.Load(Path.Combine(dataPath, "Plugins", "Android", "AndroidManifest.xml")).Root.Attribute("package").Value; }
+        }
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }

@@ -338,22 +338,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public static class SceneManager
     {
-        static string active = "";
-
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void LoadScene(string sceneName)
         {
-            active = sceneName;
             StandIn.RequestScene(sceneName);
         }
-
-        public static Scene GetActiveScene() { return new Scene { name = active }; }
     }
 }

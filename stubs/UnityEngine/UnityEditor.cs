@@ -22,10 +22,12 @@ namespace UnityEditor
 
     public class EditorBuildSettingsScene
     {
+        public string path;
     }
 
     public static class EditorBuildSettings
     {
+        /// <summary>The project's scenes; the host lists the ones it can build.</summary>
         public static EditorBuildSettingsScene[] scenes = new EditorBuildSettingsScene[0];
     }
 
