@@ -29,6 +29,7 @@ public class MeshCreator : MonoBehaviour {
 
 	void LateUpdate ()
 	{
+		Destroy(GetComponent<MeshRenderer>().material);
 		GetComponent<MeshRenderer>().material = new Material(mat);
 		GetComponent<MeshRenderer>().material.color = color;
 		float width = rend.bounds.extents.x;

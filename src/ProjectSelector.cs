@@ -75,13 +75,12 @@ public class ProjectSelector : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
-        // Runs before the config is parsed, so it sees CurrentGameType as serialized on this
-        // object, not the value from config.txt.
-        AddOverideEventsByGameType();
         // Expects Resources/config.txt, which MoveConfig fills. If the asset is missing, textAsset
         // is null and Awake throws before anything below runs.
         var textAsset = Resources.Load("config") as TextAsset;
         LoadDataInternal(textAsset.text);
+        // Runs after the config is parsed, so it sees CurrentGameType from config.txt.
+        AddOverideEventsByGameType();
         // These objects are enabled only after the fields are filled, so their own Awake and
         // OnEnable can read the loaded configuration.
         for (int i = 0; i < EnableAfterConfigLoad.Length; i++)
@@ -223,8 +222,8 @@ public class ProjectSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces target with a copy of source. The old target's files are deleted first. The
-    /// non-recursive Directory.Delete only succeeds when target has no subdirectories.
+    /// Replaces target with a copy of source. The old target's files are deleted first, then the
+    /// target with all its subdirectories.
     /// </summary>
     private static void CopyAll(DirectoryInfo source, DirectoryInfo target)
     {
@@ -238,7 +237,7 @@ public class ProjectSelector : MonoBehaviour
                 File.Delete(file1);
             }
 
-            Directory.Delete(target.FullName);
+            Directory.Delete(target.FullName, true);
         }
 
         Directory.CreateDirectory(target.FullName);
@@ -398,7 +397,7 @@ public class ProjectSelector : MonoBehaviour
             if (File.Exists(GetPath() + GetFile(wantedLevel)))
             {
                 // Read the first line of text
-                StreamReader sr = File.OpenText(GetPath() + GetFile(wantedLevel));
+                using StreamReader sr = File.OpenText(GetPath() + GetFile(wantedLevel));
                 string fileContent = sr.ReadLine();
                 if (fileContent != null)
                 {
@@ -536,7 +535,7 @@ public class ProjectSelector : MonoBehaviour
                  if (File.Exists(GetPath() + instance.GetFile(i)))
                 {
                     // Read the first line of text
-                    StreamReader sr = File.OpenText(GetPath() + instance.GetFile(i));
+                    using StreamReader sr = File.OpenText(GetPath() + instance.GetFile(i));
                     string fileContent = sr.ReadLine();
                     if (fileContent != null)
                     {

@@ -70,6 +70,16 @@ public class BlastEditorTests
         Assert.Equal(new[] { 0, 80 }, ((System.Collections.IEnumerable)input.SelectedCells).Cast<dynamic>().Select(c => (int)(c.IndexX * 9 + c.IndexY)));
         Assert.Equal(0, editor.AllCells[80].SubType);
         Assert.Equal(new Color(.5f, .5f, .5f, .2f), editor.AllCells[80].main.color);
+
+        // A cell clicked on release, before or after the input's Update, drops the box of that press.
+        Run("mouse 50 330", "press", "frames 1", "release");
+        editor.AllCells[5].OnClick();
+        Run("frames 3");
+        Assert.False(input.lines[0].gameObject.activeSelf);
+        Run("press", "frames 1", "release", "frames 1");
+        editor.AllCells[6].OnClick();
+        Run("frames 3");
+        Assert.Equal(new[] { 6 }, ((System.Collections.IEnumerable)input.SelectedCells).Cast<dynamic>().Select(c => (int)(c.IndexX * 9 + c.IndexY)));
     }
 
     [Theory]

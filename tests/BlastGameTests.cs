@@ -125,6 +125,22 @@ public class BlastGameTests
     }
 
     [Fact]
+    public void BotCollectsTheColourOfALevelsOnlyObjectiveEveryMove()
+    {
+        Host.Start("BlockBlastBuilder", TestAssets.Copy());
+        Host.Exec("set BotTester Activate true");
+        GameHandler.LevelJson = Level(8, 2, (x, y) => 1, (1, 1000, 1));
+        Host.Exec("load BlockBlastGame");
+        var left = new System.Collections.Generic.List<int>();
+        GameHandler.instance.OnCanClick += () => left.Add(LevelObjectives.instance.AnalizedObjectives.Single().Left);
+        GameHandler.instance.OnGameOver += win => left.Add(LevelObjectives.instance.AnalizedObjectives.Single().Left);
+        Host.Exec("frames 300");
+        Assert.Contains("bot finish", StandIn.Logs);
+        Assert.Equal(9, left.Count);
+        Assert.All(left.Zip(left.Skip(1)), pair => Assert.True(pair.Second < pair.First));
+    }
+
+    [Fact]
     public void ScreenShotCreatorShowsATextAndASetWithoutRepeats()
     {
         Host.Start("ScreenShots", TestAssets.Copy());

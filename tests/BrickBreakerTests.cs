@@ -116,6 +116,16 @@ public class BrickBreakerTests
         input.SelectCell(cells[4]);
         Assert.Equal("0,3", Cells());
         Assert.False(cells[4].SelectedIndicator.activeSelf);
+
+        // A cell clicked on release, before or after the input's Update, drops the box of that press.
+        Run("key LeftShift up", "mouse 110 830", "press", "frames 1", "release");
+        input.SelectCell(cells[5]);
+        Run("frames 3");
+        Assert.False(input.lines[0].gameObject.activeSelf);
+        Run("press", "frames 1", "release", "frames 1");
+        input.SelectCell(cells[6]);
+        Run("frames 3");
+        Assert.Equal("0,6", Cells());
     }
 
     [Fact]

@@ -96,6 +96,12 @@ public class BrickShooterTests
         Run("set Editor BCS true", "set Level text 8", "click Editor LoadLevel");
         Assert.Equal("22", editor.MovesInputField.text);
         Assert.Equal("150", editor.ScoreInputField.text);
+
+        // A cell clicked on release, before or after the input's Update, drops the box of that press.
+        Run(Mouse(0, 0), "press", "frames 1", "release", "click Cell(Clone)#5 OnClick", "frames 3");
+        Assert.False(LevelBuilderInput.instance.lines[0].gameObject.activeSelf);
+        Run("press", "frames 1", "release", "frames 1", "click Cell(Clone)#6 OnClick", "frames 3");
+        Assert.Equal(new[] { editor.AllCells[6] }, LevelBuilderInput.instance.SelectedCells);
     }
 
     [Fact]
@@ -107,6 +113,10 @@ public class BrickShooterTests
         {
             var json = JSON.Parse(System.IO.File.ReadAllText(File(level)));
             Assert.True(json["board"].Count > 7);
+            // At most one collect block a group of six rows and one gift a group of three: 25 rows.
+            var types = Enumerable.Range(0, json["board"].Count).Select(i => (Block.BlockType)int.Parse(json["board"].AsObject[i]["M"].Value)).ToList();
+            Assert.InRange(types.Count(t => t == Block.BlockType.BlockCollect), 1, 5);
+            Assert.InRange(types.Count(t => t == Block.BlockType.BlockGift), 1, 9);
             Assert.InRange(int.Parse(json["rules"]["moves"].Value), 18, 28);
         }
         Assert.False(System.IO.File.Exists(File(23)));
@@ -123,7 +133,7 @@ public class BrickShooterTests
         Assert.Equal(2, game.collectBlocks);
         Run("mouse 360 1000", "press", "frames 2");
         Assert.True(Host.Find("BallPath").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf) > 3);
-        Run("release", "seconds 4");
+        Run("release", "frames 25", "set MagnetButton active false", "seconds 4");
         Assert.Equal(4, game.Moves);
         Assert.True(game.Score > 0);
         var upper = Board.instance.GetBlock(3, 1);
@@ -131,6 +141,8 @@ public class BrickShooterTests
         for (int i = 0; i < 3 && !Over(); i++)
             ShootUp();
         Assert.Equal(0, game.collectBlocks);
+        // The magnet button, hidden while switched off, shows again on the next shot.
+        Assert.True(Host.Find("MagnetButton").activeSelf);
         Assert.Contains(StandIn.Logs, l => l.StartsWith("BrickShooter level 5 won"));
         Assert.Equal(1, PlayerPrefs.GetInt("lstgmwn"));
     }
@@ -175,7 +187,10 @@ public class BrickShooterTests
     public void GiftsAddAMoveAndABallToTheLauncher()
     {
         StartEditor();
-        Play(5, 9, (3, 0, Block.BlockType.BlockGift), (3, 1, Block.BlockType.BlockGift), (0, 6, Block.BlockType.BlockCollect));
+        var others = new[] { 0, 1, 2, 4, 5, 6 }.SelectMany(x => new[] { (x, 4), (x, 5) }).ToArray();
+        Play(5, 9, others.Select(c => (c.Item1, c.Item2, Block.BlockType.BlockGift))
+            .Concat(new[] { (3, 0, Block.BlockType.BlockGift), (3, 1, Block.BlockType.BlockGift), (0, 6, Block.BlockType.BlockCollect) }).ToArray());
+        Assert.Contains(BlockGift.GiftType.ExtraMove, others.Select(c => Board.instance.GetBlock(c.Item1, c.Item2).GetComponent<BlockGift>().giftType));
         Board.instance.GetBlock(3, 0).GetComponent<BlockGift>().giftType = BlockGift.GiftType.ExtraMove;
         Board.instance.GetBlock(3, 1).GetComponent<BlockGift>().giftType = BlockGift.GiftType.Projectile2;
         int shots = 0;
@@ -190,9 +205,9 @@ public class BrickShooterTests
     public void BotPlaysEachLevelTenTimesAndWritesTheAverageMoves()
     {
         StartEditor();
-        foreach (var level in new[] { 5, 6 })
+        foreach (var level in new[] { 5, 6, 7 })
             System.IO.File.Copy(File(1), File(level));
-        Run("set Bot active true", "set Editor BotLevelStart 5", "set Editor BotLevelCount 1", "click Bot BotPlay");
+        Run("set Bot active true", "set Editor BotLevelStart 5", "set Editor BotLevelCount 2", "click Bot BotPlay");
         for (int i = 0; i < 300 && !StandIn.Logs.Contains("BOT Finish "); i++)
             Run("seconds 1");
         foreach (var level in new[] { 5, 6 })

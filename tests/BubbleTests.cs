@@ -92,6 +92,17 @@ public class BubbleTests
         Assert.True(Host.Find("Message").activeSelf);
         Assert.Contains("seperated", Host.Find("Message/Text").GetComponent<UnityEngine.UI.Text>().text);
         Assert.False(File.Exists(assets + "/JsonBubbles/level3.txt"));
+
+        // A cell clicked on release, before or after the input's Update, drops the box of that press.
+        var input = LevelBuilderMouseInput.instance;
+        Run("mouse 100 1170", "press", "frames 1", "release");
+        input.SelectCell(grid.GetCell(5, 12));
+        Run("frames 3");
+        Assert.False(input.lines[0].gameObject.activeSelf);
+        Run("press", "frames 1", "release", "frames 1");
+        input.SelectCell(grid.GetCell(5, 13));
+        Run("frames 3");
+        Assert.Equal(new[] { grid.GetCell(5, 13) }, input.SelectedCells);
     }
 
     [Fact]

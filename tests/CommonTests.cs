@@ -80,7 +80,8 @@ public class CommonTests
         File.WriteAllText(Path.Combine(assets, "JsonBubbles", "level1.txt"), "{}");
         Directory.CreateDirectory(Path.Combine(assets, "Resources", "Json"));
         File.WriteAllText(Path.Combine(assets, "Resources", "Json", "level7.txt"), "old");
-        Run("click ProjectSelector CopyLevels");
+        Directory.CreateDirectory(Path.Combine(assets, "JsonBubbles", "extra"));
+        Run("click ProjectSelector CopyLevels", "click ProjectSelector CopyLevels");
         var json = Path.Combine(assets, "Resources", "Json");
         Assert.Equal("{}", File.ReadAllText(Path.Combine(json, "level1.txt")));
         Assert.False(File.Exists(Path.Combine(json, "level7.txt")));
@@ -195,6 +196,9 @@ public class CommonTests
         var mesh = Host.Find("Frame/FrameMesh");
         Assert.Equal(new Vector3(1.28f, 1.28f, 0), mesh.GetComponent<MeshFilter>().mesh.vertices[2]);
         Assert.Equal(Color.yellow, mesh.GetComponent<MeshRenderer>().material.color);
+        var material = mesh.GetComponent<MeshRenderer>().material;
+        Run("frames 1");
+        Assert.True(material == null);
     }
 
     [Fact]

@@ -21,5 +21,11 @@ public class ShellTests
         Assert.NotNull(Host.Find("ProjectSelector"));
         Assert.NotNull(Host.Find("Canvas/CurrencyPanel"));
         Assert.Same(Host.Find("Audio").GetComponent<Audio>(), Audio.instance);
+
+        // The game's override component follows config.txt, not the type set on the object.
+        var assets = TestAssets.Copy();
+        System.IO.File.WriteAllText(assets + "/Resources/config.txt", "1^1^1^1^Brick^com.x.brick^none^none^none^3^12^0^3");
+        Host.Start("Shell", assets);
+        Assert.NotNull(Host.Find("ProjectSelector").GetComponent<BrickShooter.BrickShooterOverrideEvents>());
     }
 }

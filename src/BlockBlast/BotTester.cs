@@ -151,7 +151,7 @@ namespace BlockBlast
             bool ice = false;
             // Records which kinds of unfinished objectives remain; for CollectColor, the
             // objective's SubType is the color wanted.
-            for (int i = LevelObjectives.instance.AnalizedObjectives.Count - 1; i >= 1; i--)
+            for (int i = LevelObjectives.instance.AnalizedObjectives.Count - 1; i >= 0; i--)
             {
                 var objective = LevelObjectives.instance.AnalizedObjectives[i];
                 if (objective.IsCompleted())

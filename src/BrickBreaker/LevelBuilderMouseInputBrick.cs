@@ -32,6 +32,12 @@ namespace BrickBreaker
 	    if (Clicked)
             {
 		Clicked = false;
+		// The box of the clicked press goes too: its lines and any selection it queued.
+		countFramesDelay = 0;
+		foreach (var line in lines)
+		{
+		    line.gameObject.SetActive(false);
+		}
 		return;
             }
             Vector3 currentMousePosition = Input.mousePosition;

@@ -20,7 +20,7 @@ namespace BrickShooter
 		{
 			// Picked at Start, so any value set beforehand is overwritten and the gift stays fixed
 			// for the block's life.
-			giftType = (GiftType)Random.Range(0, 2);
+			giftType = (GiftType)Random.Range(0, 3);
 		}
 
 		protected override void OnEnable()

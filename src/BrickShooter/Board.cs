@@ -197,15 +197,15 @@ namespace BrickShooter
 					if (cell.type == Block.BlockType.BlockCollect)
 						collect++;
 					// Lives are (y + 3) adjusted by a roll: 0–4 keeps it, 5–6 adds -0.5 of it, 7–9
-					// adds 0.5 of it, truncated. Example: y = 4 gives 7, 4 or 10. Higher rows are
-					// tougher.
+					// adds 0.5 of it, truncated, and a 9 on a stopper or projectile block doubles
+					// it. Example: y = 4 gives 7, 4 or 10. Higher rows are tougher.
 					int rand = Random.Range(0, 10);
 					float multiply = 0;
 					if (rand >= 5)
 						multiply = -0.5f;
 					if (rand >= 7)
 						multiply = 0.5f;
-					if (rand >= 9 && cell.type == Block.BlockType.BlockStop && cell.type == Block.BlockType.BlockProjectile)
+					if (rand >= 9 && (cell.type == Block.BlockType.BlockStop || cell.type == Block.BlockType.BlockProjectile))
 						multiply = 1;
 					temp.lives = y + 3 + (int)((y + 3) * multiply);
 					totalLives += (temp.lives + 10);

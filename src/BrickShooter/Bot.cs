@@ -50,8 +50,8 @@ namespace BrickShooter
             OnLevelChange();
 
             current_level = LevelBuilderHandler.instance.BotLevelStart;
-            // The end is inclusive because it is checked with <=. Start 5 with count 3 plays
-            // levels 5 to 8, which is four levels.
+            // The end is exclusive because it is checked with <. Start 5 with count 3 plays
+            // levels 5 to 7.
             max_level = current_level + LevelBuilderHandler.instance.BotLevelCount;
             LevelBuilderHandler.instance.LevelInputField.text = current_level.ToString();
 
@@ -130,7 +130,7 @@ namespace BrickShooter
             SaveWithMoves();
             OnLevelChange();
             current_level++;
-            if (current_level <= max_level)
+            if (current_level < max_level)
             {
                 string path = Application.dataPath + "/BrickShooter/JsonBrickShooter/";
                 string toLoad = SaveAndReadFromFile.ReadFile(current_level, path);

@@ -48,8 +48,8 @@ namespace BrickShooter
 
             this.showV = this.showV.x < 0.00001f ? this.transform.localScale : this.showV;
 
-            // Coroutines cannot start on an inactive object.
-            if (!gameObject.activeInHierarchy) return;
+            // Coroutines cannot start on an inactive object; it counts as hidden.
+            if (!gameObject.activeInHierarchy) { showT = false; return; }
 
             StartCoroutine(ShowHideC(false));
         }

@@ -95,10 +95,11 @@ namespace BrickShooter
         public void SetColorPath()
         {
             // The trail colour is the sprite's centre pixel, and GetPixel needs a readable
-            // texture. Each call creates a new material.
+            // texture. Each call replaces the material with a new one and destroys the old.
             var x = (int)this.sprite.sprite.rect.center.x;
             var y = (int)this.sprite.sprite.rect.center.y;
             var color = this.sprite.sprite.texture.GetPixel(x, y);
+            Destroy(this.trail.material);
             this.trail.material = new Material(this.TrailMaterial);
             this.trail.material.color = color;
 
@@ -322,7 +323,7 @@ namespace BrickShooter
                     if (Vector3.Distance(source, target) < Mathf.Epsilon)
                     {
                         Debug.Log("FallDownC " + Vector3.Distance(source, target) + " " + duration);
-                        yield break;
+                        break;
                     }
 
                     this.transform.position = Vector3.Lerp(source, target, normalize);

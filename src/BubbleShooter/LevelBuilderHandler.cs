@@ -155,6 +155,7 @@ namespace BubbleShooter
             if (LevelInputField.text.Length == 0)
             {
                 Debug.LogError("no level input");
+                return;
             }
             Data = new LevelData();
             Data.Level = int.Parse(LevelInputField.text);
@@ -176,6 +177,7 @@ namespace BubbleShooter
             if (LevelInputField.text.Length == 0)
             {
                 Debug.LogError("no level input");
+                return;
             }
             Data = new LevelData();
             Data.Level = int.Parse(LevelInputField.text);
@@ -189,6 +191,7 @@ namespace BubbleShooter
             if (LevelInputField.text.Length == 0)
             {
                 Debug.LogError("no level input");
+                return;
             }
             Data = new LevelData();
             Data.Level = int.Parse(LevelInputField.text);
@@ -202,6 +205,7 @@ namespace BubbleShooter
             if (WebLevelInputField.text.Length == 0)
             {
                 Debug.LogError("no level input");
+                return;
             }
             Data = new LevelData();
             Data.Level = int.Parse(WebLevelInputField.text);

@@ -34,10 +34,15 @@ namespace BubbleShooter
         void Update()
         {
             // Set by a cell click or the slider. The whole frame is skipped, including the Shift
-            // update and the selection countdown.
+            // update, and the box of that same press is dropped: its lines and queued selection.
             if(Clicked)
             {
                 Clicked = false;
+                countFramesDelay = 0;
+                foreach (Image item in lines)
+                {
+                    item.gameObject.SetActive(false);
+                }
                 return;
             }
 

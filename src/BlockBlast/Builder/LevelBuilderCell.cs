@@ -61,7 +61,8 @@ namespace BlockBlast.Builder
         public void SetMainType(int type)
         {
             MainType = type;
-            SetGraphics();
+            // Re-applied so that an empty cell drops its sub type.
+            SetSubType(SubType);
         }
 
         /// <summary>

@@ -45,11 +45,16 @@ namespace BlockBlast.Builder
 
         void Update()
         {
-            // Skips one whole frame after a cell click, including the selection countdown, so the
-            // same press is not also handled as a drag.
+            // Skips one whole frame after a cell click and drops the box of that same press: its
+            // lines and any selection it queued, so the click is not also handled as a drag.
             if (Clicked)
             {
                 Clicked = false;
+                countFramesDelay = 0;
+                foreach (var item in lines)
+                {
+                    item.gameObject.SetActive(false);
+                }
                 return;
             }
             Vector3 mousePosition = Input.mousePosition;

@@ -57,7 +57,8 @@ namespace BrickShooter.Builder
         {
             MainType = type;
 
-            SetGraphics();
+            // Re-applied so that an empty cell drops its subtype.
+            SetSubType(SubType);
         }
 
         public void SetSubType(int type)

@@ -131,6 +131,7 @@ namespace BrickShooter.Builder
             for (int i = 0; i < instance.AllCells.Count; i++)
             {
                 instance.AllCells[i].MainType = Block.BlockType.Non;
+                instance.AllCells[i].SubType = 0;
                 instance.AllCells[i].SetGraphics();
             }
 

@@ -31,11 +31,16 @@ namespace BrickShooter.Builder
         void Update()
         {
             // A click already handled by a cell sets Clicked. Skipping this Update keeps that
-            // click from also starting a box, and it also pauses the selection countdown for one
-            // frame.
+            // click from also starting a box, and the box of that same press is dropped: its lines
+            // and the selection it may have queued.
             if (Clicked)
             {
                 Clicked = false;
+                countFramesDelay = 0;
+                foreach (var item in lines)
+                {
+                    item.gameObject.SetActive(false);
+                }
                 return;
             }
 

@@ -204,7 +204,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -280,7 +280,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -350,7 +350,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -421,7 +421,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -539,7 +539,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -608,7 +608,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -680,7 +680,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }
@@ -760,7 +760,7 @@ namespace BrickShooter.Builder
                     }
                 }
 
-                for (var r = 0; r < tmpRows.Count && r < start; r++)
+                for (var r = 0; r < tmpsecRows.Count; r++)
                 {
                     tmpRows.RemoveAt(0);
                 }

@@ -50,7 +50,8 @@ namespace MatchThree.Builder
         public void SetMainType(int type)
         {
             MainType = type;
-            SetGraphics();
+            // Re-applied so that an empty cell drops its sub type.
+            SetSubType(SubType);
         }
         public void SetSubType(int type)
         {

@@ -29,11 +29,14 @@ namespace MatchThree.Builder
 
         private void Update()
         {
-            // A cell click skips one whole frame, including the Shift update and the countdown
-            // below.
+            // A cell click skips one whole frame, including the Shift update, and drops the box of
+            // that same press: its lines and the selection it may have queued below.
             if (Clicked)
             {
                 Clicked = false;
+                countFramesDelay = 0;
+                foreach (Image image in lines)
+                    image.gameObject.SetActive(false);
                 return;
             }
 
