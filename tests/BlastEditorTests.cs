@@ -41,6 +41,12 @@ public class BlastEditorTests
 
     static int M(dynamic editor, int x, int y) { return editor.AllCells[x * 9 + y].MainType; }
 
+    /// <summary>The selected cells as grid indexes, x * 9 + y.</summary>
+    static int[] Selected(dynamic input)
+    {
+        return ((System.Collections.IEnumerable)input.SelectedCells).Cast<dynamic>().Select(c => (int)(c.IndexX * 9 + c.IndexY)).ToArray();
+    }
+
     [Theory]
     [InlineData("BlockBlastBuilder")]
     [InlineData("MatchThreeBuilder")]
@@ -67,7 +73,7 @@ public class BlastEditorTests
         Run("frames 1", "key LeftShift down", "frames 1");
         editor.AllCells[80].OnClick();
         Run("frames 1", "key LeftShift up", "click Editor SetCellMainTypeOnClick 0", "click Editor SetCellSubTypeOnClick 3");
-        Assert.Equal(new[] { 0, 80 }, ((System.Collections.IEnumerable)input.SelectedCells).Cast<dynamic>().Select(c => (int)(c.IndexX * 9 + c.IndexY)));
+        Assert.Equal(new[] { 0, 80 }, Selected(input));
         Assert.Equal(0, editor.AllCells[80].SubType);
         Assert.Equal(new Color(.5f, .5f, .5f, .2f), editor.AllCells[80].main.color);
 
@@ -79,7 +85,7 @@ public class BlastEditorTests
         Run("press", "frames 1", "release", "frames 1");
         editor.AllCells[6].OnClick();
         Run("frames 3");
-        Assert.Equal(new[] { 6 }, ((System.Collections.IEnumerable)input.SelectedCells).Cast<dynamic>().Select(c => (int)(c.IndexX * 9 + c.IndexY)));
+        Assert.Equal(new[] { 6 }, Selected(input));
     }
 
     [Theory]
