@@ -163,7 +163,7 @@ public class ProjectSelector : MonoBehaviour
     {
 
         string file = "AndroidManifest.xml";
-        string Path = string.Empty + Application.dataPath + "/Plugins/Android/";
+        string Path = Application.dataPath + "/Plugins/Android/";
         string fullPath = Path+file;
 
         string AllData = File.ReadAllText(fullPath);
@@ -195,11 +195,11 @@ public class ProjectSelector : MonoBehaviour
         try
         {
             string file = projectId + ".txt";
-            string sourcePath = string.Empty + Application.dataPath + "/ProjectsData/";
+            string sourcePath = Application.dataPath + "/ProjectsData/";
             
 
             string fileConfig = "config.txt";
-            string destenationFolder = string.Empty + Application.dataPath + "/Resources/";
+            string destenationFolder = Application.dataPath + "/Resources/";
 
             string fullSourcePath = sourcePath + file;
             string fullDestenationPath = destenationFolder + fileConfig;
@@ -292,10 +292,10 @@ public class ProjectSelector : MonoBehaviour
         try
         {
             string file = sourceFileName + ".png";
-            string path = string.Empty + Application.dataPath + sourceFolderName;
+            string path = Application.dataPath + sourceFolderName;
 
             string fileName = destenationFileName + ".png";
-            string destFolder = string.Empty + Application.dataPath;
+            string destFolder = Application.dataPath;
 
             string fullPathSource = path + file;
             string fullPathDest = destFolder + fileName;
@@ -320,13 +320,13 @@ public class ProjectSelector : MonoBehaviour
         }
         // Enums are stored as their integer values, so reordering Acc or GameType changes what
         // existing files load as.
-        var s = instance.ProjectId.ToString() + '^' + instance.GuiId.ToString() + '^' + instance.BubblesId.ToString()
-                        + '^' + instance.BackgroundId.ToString()
-                 + '^' + instance.ProductName.ToString() + '^' + instance.PackageIdAndroid.ToString() + '^' + instance.ChartboostId.ToString()
-                 + '^' + instance.ChartboostSecret.ToString() + '^' + instance.GoogleIAP.ToString() + '^' + instance.IconId.ToString()
+        var s = instance.ProjectId.ToString() + '^' + instance.GuiId + '^' + instance.BubblesId
+                        + '^' + instance.BackgroundId
+                 + '^' + instance.ProductName + '^' + instance.PackageIdAndroid + '^' + instance.ChartboostId
+                 + '^' + instance.ChartboostSecret + '^' + instance.GoogleIAP + '^' + instance.IconId
                  + '^' + instance.VersionCode.ToString() + '^' + ((int)instance.GameAcount).ToString()
-                 + '^' + ((int)instance.CurrentGameType).ToString() + '^' + instance.ItemsId.ToString()
-                 + '^' + instance.PathId.ToString() + '^' + instance.MaxLevels.ToString()+'^'+instance.GuiType.ToString();
+                 + '^' + ((int)instance.CurrentGameType).ToString() + '^' + instance.ItemsId
+                 + '^' + instance.PathId + '^' + instance.MaxLevels.ToString()+'^'+instance.GuiType;
 
         instance.WritingToFile(instance.ProjectId, s);
     }
@@ -516,7 +516,7 @@ public class ProjectSelector : MonoBehaviour
     /// </summary>
     static string GetPathApk(string finish)
     {
-        string defaultLocations = string.Format("/Users/peldenor/Desktop/builds/Android/" + instance.ProjectId.ToString() + "/"); ;
+        string defaultLocations = "/Users/peldenor/Desktop/builds/Android/" + instance.ProjectId.ToString() + "/";
 
         return defaultLocations + instance.ProductName.Replace(" ", "_") + "_V" + instance.VersionCode.ToString() + finish;
     }
