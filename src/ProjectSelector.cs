@@ -231,10 +231,10 @@ public class ProjectSelector : MonoBehaviour
         if (Directory.Exists(target.FullName))//delete old file if exist
         {
             UnityEngine.Debug.Log(target.FullName);
-            string[] file = Directory.GetFiles(target.FullName);
-            foreach (var file1 in file)
+            string[] files = Directory.GetFiles(target.FullName);
+            foreach (var file in files)
             {
-                File.Delete(file1);
+                File.Delete(file);
             }
 
             Directory.Delete(target.FullName, true);
@@ -320,7 +320,7 @@ public class ProjectSelector : MonoBehaviour
         }
         // Enums are stored as their integer values, so reordering Acc or GameType changes what
         // existing files load as.
-        var s = instance.ProjectId.ToString() + '^' + instance.GuiId + '^' + instance.BubblesId
+        var data = instance.ProjectId.ToString() + '^' + instance.GuiId + '^' + instance.BubblesId
                         + '^' + instance.BackgroundId
                  + '^' + instance.ProductName + '^' + instance.PackageIdAndroid + '^' + instance.ChartboostId
                  + '^' + instance.ChartboostSecret + '^' + instance.GoogleIAP + '^' + instance.IconId
@@ -328,7 +328,7 @@ public class ProjectSelector : MonoBehaviour
                  + '^' + ((int)instance.CurrentGameType).ToString() + '^' + instance.ItemsId
                  + '^' + instance.PathId + '^' + instance.MaxLevels.ToString()+'^'+instance.GuiType;
 
-        instance.WritingToFile(instance.ProjectId, s);
+        instance.WritingToFile(instance.ProjectId, data);
     }
 
     public static void LoadProjectData()
@@ -350,27 +350,27 @@ public class ProjectSelector : MonoBehaviour
     /// </summary>
     private static void LoadDataInternal(string data)
     {
-        string[] s2 = data.Split('^');
+        string[] fields = data.Split('^');
 
-        instance.GuiId = s2[1];
-        instance.BubblesId = s2[2];
-        instance.BackgroundId = s2[3];
+        instance.GuiId = fields[1];
+        instance.BubblesId = fields[2];
+        instance.BackgroundId = fields[3];
 
-        instance.ProductName = s2[4];
-        instance.PackageIdAndroid = s2[5];
+        instance.ProductName = fields[4];
+        instance.PackageIdAndroid = fields[5];
 
-        instance.ChartboostId = s2[6];
-        instance.ChartboostSecret = s2[7];
-        instance.GoogleIAP = s2[8];
-        instance.IconId = s2[9];
+        instance.ChartboostId = fields[6];
+        instance.ChartboostSecret = fields[7];
+        instance.GoogleIAP = fields[8];
+        instance.IconId = fields[9];
 
-        instance.VersionCode = int.Parse(s2[10]);
-        instance.GameAcount = (Acc)(s2.Length > 11 ? int.Parse(s2[11]) : 0);
-        instance.CurrentGameType = (GameType)(s2.Length > 12 ? int.Parse(s2[12]) : 1);
-        instance.ItemsId = s2.Length > 13 ? s2[13] : instance.ItemsId;
-        instance.PathId = s2.Length > 14 ? s2[14] :"1";
-        instance.MaxLevels = s2.Length > 15 ? int.Parse(s2[15]): 900;
-        instance.GuiType = s2.Length > 16 ? s2[16] : "1";
+        instance.VersionCode = int.Parse(fields[10]);
+        instance.GameAcount = (Acc)(fields.Length > 11 ? int.Parse(fields[11]) : 0);
+        instance.CurrentGameType = (GameType)(fields.Length > 12 ? int.Parse(fields[12]) : 1);
+        instance.ItemsId = fields.Length > 13 ? fields[13] : instance.ItemsId;
+        instance.PathId = fields.Length > 14 ? fields[14] :"1";
+        instance.MaxLevels = fields.Length > 15 ? int.Parse(fields[15]): 900;
+        instance.GuiType = fields.Length > 16 ? fields[16] : "1";
     }
 
     private static string GetPath()
@@ -388,16 +388,16 @@ public class ProjectSelector : MonoBehaviour
     /// Returns only the first line of ProjectsData/&lt;id&gt;.txt. Returns "null" when the file is
     /// absent or empty, or when reading throws.
     /// </summary>
-    public string ReadFile(int wantedLevel)
+    public string ReadFile(int projectId)
     {
 
         string ret = "null";
         try
         {
-            if (File.Exists(GetPath() + GetFile(wantedLevel)))
+            if (File.Exists(GetPath() + GetFile(projectId)))
             {
                 // Read the first line of text
-                using StreamReader sr = File.OpenText(GetPath() + GetFile(wantedLevel));
+                using StreamReader sr = File.OpenText(GetPath() + GetFile(projectId));
                 string fileContent = sr.ReadLine();
                 if (fileContent != null)
                 {
@@ -407,7 +407,7 @@ public class ProjectSelector : MonoBehaviour
             }
             else
             {
-                Debug.Log("Could not Open the file: " + GetFile(wantedLevel) + " for reading.");
+                Debug.Log("Could not Open the file: " + GetFile(projectId) + " for reading.");
             }
             return ret;
         }
@@ -421,17 +421,17 @@ public class ProjectSelector : MonoBehaviour
     /// Both branches write the whole string and replace any existing content. Only the log message
     /// differs.
     /// </summary>
-    public void WritingToFile(int wantedLevel, string json)
+    public void WritingToFile(int projectId, string data)
     {
-        if (File.Exists(GetPath() + GetFile(wantedLevel)))
+        if (File.Exists(GetPath() + GetFile(projectId)))
         {
-            File.WriteAllText(GetPath() + GetFile(wantedLevel), json);
-            UnityEngine.Debug.Log("override new file: "+GetFile(wantedLevel));
+            File.WriteAllText(GetPath() + GetFile(projectId), data);
+            UnityEngine.Debug.Log("override new file: "+GetFile(projectId));
         }
         else
         {
-            UnityEngine.Debug.Log("creating new file: " + GetFile(wantedLevel));
-            File.WriteAllText(GetPath() + GetFile(wantedLevel), json);
+            UnityEngine.Debug.Log("creating new file: " + GetFile(projectId));
+            File.WriteAllText(GetPath() + GetFile(projectId), data);
             return;
         }
     }
