@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Rate-us prompt. Start and ManageStart both call Startt, and the started flag lets only the first
+/// Rate-us prompt. Start and ManageStart both call StartOnce, and the started flag lets only the first
 /// call run.
 /// </summary>
 public class RateUsScript : MonoBehaviour, IManageStart
@@ -27,15 +27,15 @@ public class RateUsScript : MonoBehaviour, IManageStart
 
     public void ManageStart()
     {
-        Startt();
+        StartOnce();
     }
 
     void Start()
     {
-        Startt();
+        StartOnce();
     }
 
-    void Startt()
+    void StartOnce()
     {
         if (started)
         {
@@ -88,8 +88,8 @@ public class RateUsScript : MonoBehaviour, IManageStart
         if (RateUsB != null)
         {
             RateUsB.text = "Game, it will help us alot";
-            var s = AnalyticsHandler.instance.GetRatePhrase();
-            if (!string.IsNullOrEmpty(s))
+            var phrase = AnalyticsHandler.instance.GetRatePhrase();
+            if (!string.IsNullOrEmpty(phrase))
             {
                 RateUsB.text = AnalyticsHandler.instance.GetRatePhrase();
             }
@@ -98,7 +98,7 @@ public class RateUsScript : MonoBehaviour, IManageStart
 
     public void RateUsOnClick()
     {
-        // Set before opening the store, so Startt never shows the prompt again, whether or not the
+        // Set before opening the store, so StartOnce never shows the prompt again, whether or not the
         // player rates.
         PlayerPrefs.SetInt("urgm", 1);
         Debug.Log("STOREIDA: " + ProjectSelector.BundleId());
