@@ -26,12 +26,12 @@ public class SaveAndReadFromFile : MonoBehaviour
             {
                 return System.IO.File.ReadAllText(path + "level" + wantedLevel + ".txt");
             }
-           var io = Resources.Load("Json/level"+wantedLevel) as TextAsset;
-            if(io == null)
+           var textAsset = Resources.Load("Json/level"+wantedLevel) as TextAsset;
+            if(textAsset == null)
             {
                 return ret;
             }
-            return io.text;
+            return textAsset.text;
         }
         catch
         {
