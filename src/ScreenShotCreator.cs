@@ -41,10 +41,10 @@ public class ScreenShotCreator : MonoBehaviour
 
     public void Delay()
     {
-        var ss = SetsParent.GetComponentsInChildren<Tile>(true);
-        foreach(var s in ss)
+        var tiles = SetsParent.GetComponentsInChildren<Tile>(true);
+        foreach(var tile in tiles)
         {
-             s.SetGraphicsSS();
+             tile.SetGraphicsSS();
         }
 
     }
