@@ -11,14 +11,14 @@ public class ShadeSparkle : MonoBehaviour
 
     Image image;
     float direction;
-    Color alpha = new Color(1, 1, 1, 0);
+    Color transparent = new Color(1, 1, 1, 0);
     Vector3 targetScale;
 
     void Start()
     {
         image = GetComponent<Image>();
         direction = Random.Range(0, 2) == 1 ? 1 : -1;
-        image.color = alpha;
+        image.color = transparent;
         targetScale = Vector3.one * Random.Range(0.5f, 1f);
         transform.localScale = Vector3.zero;
         // Half the sparkles start at once and the rest after 0.3-2 s, so they do not pulse
@@ -49,7 +49,7 @@ public class ShadeSparkle : MonoBehaviour
         while (normalize < 1)
         {
             normalize = (Time.time - startTime) / totalTime;
-            image.color = Color.Lerp(alpha, Color.white, normalize);
+            image.color = Color.Lerp(transparent, Color.white, normalize);
             transform.localScale = Vector3.Lerp(Vector3.zero, targetScale, normalize);
             yield return null;
         }
@@ -58,7 +58,7 @@ public class ShadeSparkle : MonoBehaviour
         while (normalize < 1)
         {
             normalize = (Time.time - startTime) / totalTime;
-            image.color = Color.Lerp(Color.white, alpha, normalize);
+            image.color = Color.Lerp(Color.white, transparent, normalize);
             transform.localScale = Vector3.Lerp(targetScale, Vector3.zero, normalize);
             yield return null;
         } 
