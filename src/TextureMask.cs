@@ -9,10 +9,10 @@ public Texture2D source;
 public Texture2D mask;
 
 void Start () {
-	GetTexture();
+	ApplyMask();
 }
 
-void GetTexture()
+void ApplyMask()
 {
 	SpriteRenderer sp = GetComponent<SpriteRenderer>();
 		if (mask == null)
