@@ -540,8 +540,8 @@ public class ProjectSelector : MonoBehaviour
                     if (fileContent != null)
                     {
                         sr.Close();
-                        var data = fileContent.Split('^');
-                        if (data[5] == instance.PackageFind)
+                        var fields = fileContent.Split('^');
+                        if (fields[5] == instance.PackageFind)
                         {
                             UnityEngine.Debug.Log(fileContent);
                             break;
