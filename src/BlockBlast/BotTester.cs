@@ -175,28 +175,28 @@ namespace BlockBlast
             var boost = new List<List<Tile>>();
             // For each objective kind, keeps the first group in largest-first order that holds a
             // tile helping it; groups whose first tile is a boost are collected separately.
-            for (int checkAll = 0; checkAll < AllHints.Count; checkAll++)
+            for (int hintIndex = 0; hintIndex < AllHints.Count; hintIndex++)
             {
-                if (AllHints[checkAll][0].GetMainObject().IsBoost())
-                    boost.Add(AllHints[checkAll]);
-                for (int i = 0; i < AllHints[checkAll].Count; i++)
+                if (AllHints[hintIndex][0].GetMainObject().IsBoost())
+                    boost.Add(AllHints[hintIndex]);
+                for (int i = 0; i < AllHints[hintIndex].Count; i++)
                 {
                     if (key && keyObjectiveList == null)
-                        if (AllHints[checkAll][i].IsUnderKey())
-                            keyObjectiveList = AllHints[checkAll];
+                        if (AllHints[hintIndex][i].IsUnderKey())
+                            keyObjectiveList = AllHints[hintIndex];
                     if (colorObjectives.Count > 0 && colorObjectiveList == null)
-                        if (AllHints[checkAll][i].GetMainObject() != null)
-                            if (colorObjectives.Contains(AllHints[checkAll][i].GetMainObject().SubType))
-                                colorObjectiveList = AllHints[checkAll];
+                        if (AllHints[hintIndex][i].GetMainObject() != null)
+                            if (colorObjectives.Contains(AllHints[hintIndex][i].GetMainObject().SubType))
+                                colorObjectiveList = AllHints[hintIndex];
                     if (jelly && jellyObjectiveList == null)
-                        if (AllHints[checkAll][i].IsContainJelly())
-                            jellyObjectiveList = AllHints[checkAll];
+                        if (AllHints[hintIndex][i].IsContainJelly())
+                            jellyObjectiveList = AllHints[hintIndex];
                     if (box && boxObjectiveList == null)
-                        if (AllHints[checkAll][i].IsNextToBox())
-                            boxObjectiveList = AllHints[checkAll];
+                        if (AllHints[hintIndex][i].IsNextToBox())
+                            boxObjectiveList = AllHints[hintIndex];
                     if (ice && iceObjectiveList == null)
-                        if (AllHints[checkAll][i].IsNextToIce())
-                            iceObjectiveList = AllHints[checkAll];
+                        if (AllHints[hintIndex][i].IsNextToIce())
+                            iceObjectiveList = AllHints[hintIndex];
                 }
             }
            
@@ -266,9 +266,9 @@ namespace BlockBlast
                 // else get first best one
 
                 var randomindex = UnityEngine.Random.Range(0, AllHints.Count);
-                var someway = UnityEngine.Random.Range(0, 2) == 0;
+                var takeLargest = UnityEngine.Random.Range(0, 2) == 0;
                 // Half the time the largest group is used, otherwise any group at random.
-                selection = someway ? AllHints[0] : AllHints[randomindex];
+                selection = takeLargest ? AllHints[0] : AllHints[randomindex];
             }
             // An objective candidate overrides both branches above, unless it was cleared by a
             // multi-tile boost.
@@ -385,8 +385,8 @@ namespace BlockBlast
             botData["avs"] = avragescore.ToString();
 
             json.Add("bd", botData);
-            var pathP = Application.dataPath + "/BlockBlast/Resources/prosseced/";
-            SaveAndReadFromFile.instance.WritingToFile(level.ToString(), json.ToString(), pathP);
+            var savePath = Application.dataPath + "/BlockBlast/Resources/prosseced/";
+            SaveAndReadFromFile.instance.WritingToFile(level.ToString(), json.ToString(), savePath);
         }
         #region sorting
 
@@ -461,12 +461,12 @@ namespace BlockBlast
                     continue;
                 var jsonNode = JSON.Parse(rawJsonText).AsObject;
                 var minMoves = int.Parse(jsonNode["bd"]["minm"]);
-                var isTrue = minMoves < 45 && minMoves > 12;
+                var inRange = minMoves < 45 && minMoves > 12;
 
-                if (isTrue)
+                if (inRange)
                 {
-                    var path22 = Application.dataPath + "/BlockBlast/Resources/botcompleted/";
-                    SaveAndReadFromFile.instance.WritingToFile(level.ToString(), jsonNode.ToString(), path22);
+                    var savePath = Application.dataPath + "/BlockBlast/Resources/botcompleted/";
+                    SaveAndReadFromFile.instance.WritingToFile(level.ToString(), jsonNode.ToString(), savePath);
                 }
             }
         }
@@ -488,8 +488,8 @@ namespace BlockBlast
                 var jsonNode = JSON.Parse(rawJsonText).AsObject;
 
                 // save as
-                var path22 = Application.dataPath + "/BlockBlast/Resources/botcompleted/sorted/";
-                SaveAndReadFromFile.instance.WritingToFile(currentLevelSate.ToString(), jsonNode.ToString(), path22);
+                var savePath = Application.dataPath + "/BlockBlast/Resources/botcompleted/sorted/";
+                SaveAndReadFromFile.instance.WritingToFile(currentLevelSate.ToString(), jsonNode.ToString(), savePath);
                 currentLevelSate++;
             }
         }
@@ -521,8 +521,8 @@ namespace BlockBlast
                 var random = Random.Range(0, levels.Count);
                 var json = levels[random];
                 levels.RemoveAt(random);
-                var path22 = Application.dataPath + "/BlockBlast/Resources/readyforreview/sort/";
-                SaveAndReadFromFile.instance.WritingToFile(currentLevelSate.ToString(), json.ToString(), path22);
+                var savePath = Application.dataPath + "/BlockBlast/Resources/readyforreview/sort/";
+                SaveAndReadFromFile.instance.WritingToFile(currentLevelSate.ToString(), json.ToString(), savePath);
                 currentLevelSate++;
             }
         }
