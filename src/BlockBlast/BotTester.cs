@@ -23,7 +23,7 @@ namespace BlockBlast
         public static BotTester instance;
         /// <summary>
         /// Number of plays per level before its results are written; OnFinishPlayLevelWithRetry
-        /// divides its totals by 10 for the averages, which matches this value.
+        /// divides its totals by it for the averages.
         /// </summary>
         const int RetryTimes = 10;
         /// <summary>
@@ -347,8 +347,8 @@ namespace BlockBlast
         private void OnFinishPlayLevelWithRetry()
         {
             // The averages are truncated to integers: a total of 237 moves gives 23.
-            var avragemoves = (int)(TotalMoves / 10f);
-            var avragescore = (int)(TotalScore / 10f);
+            var avragemoves = (int)(TotalMoves / (float)RetryTimes);
+            var avragescore = (int)(TotalScore / (float)RetryTimes);
             Debug.Log("level " + CurrentLevel + " min " + MinMoves +" max " + MaxMoves + " avrg " + avragemoves
                 +" - min " + MinScore +" max " + MaxScore + " avrg " + avragescore);
             AddBotData(MinScore, MaxScore, avragescore, MinMoves, MaxMoves, avragemoves);
