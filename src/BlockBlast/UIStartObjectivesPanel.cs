@@ -60,11 +60,11 @@ namespace BlockBlast
             float normalize = 0;
             Vector3 startPos = transform.localPosition;
             Vector3 tilt = new Vector3(10, 0, 0);
-            float speed = 0.4f;
-            float tiltSpeed = 0.1f;
+            float slideDuration = 0.4f;
+            float tiltDuration = 0.1f;
             while (normalize < 1)
             {
-                normalize = (Time.time - startTime) / speed;
+                normalize = (Time.time - startTime) / slideDuration;
                 // Clamping makes the last frame land exactly on the end point.
                 normalize = normalize > 1 ? 1 : normalize;
                 transform.localPosition = Vector3.Lerp(startPos, tilt, normalize);
@@ -76,7 +76,7 @@ namespace BlockBlast
 
             while (normalize < 1)
             {
-                normalize = (Time.time - startTime) / tiltSpeed;
+                normalize = (Time.time - startTime) / tiltDuration;
                 normalize = normalize > 1 ? 1 : normalize;
                 transform.localPosition = Vector3.Lerp(tilt, Vector3.zero, normalize);
                 yield return null;
@@ -89,7 +89,7 @@ namespace BlockBlast
 
             while (normalize < 1)
             {
-                normalize = (Time.time - startTime) / tiltSpeed;
+                normalize = (Time.time - startTime) / tiltDuration;
                 normalize = normalize > 1 ? 1 : normalize;
                 transform.localPosition = Vector3.Lerp(Vector3.zero, -tilt, normalize);
                 yield return null;
@@ -99,7 +99,7 @@ namespace BlockBlast
             normalize = 0;
             while (normalize < 1)
             {
-                normalize = (Time.time - startTime) / speed;
+                normalize = (Time.time - startTime) / slideDuration;
                 normalize = normalize > 1 ? 1 : normalize;
                 // Ends at the start position mirrored through the origin, so the panel leaves on
                 // the opposite side.
