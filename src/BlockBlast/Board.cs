@@ -42,11 +42,11 @@ namespace BlockBlast
                 BoardTiles[x] = new Tile[9];
                 for (int y = 0; y < 9; y++)
                 {
-                    var obj = Instantiate(TilePrefab);
-                    obj.transform.SetParent(transform, false);
-                    obj.transform.localPosition = new Vector3((x - 4) * CellSize, (y - 4) * CellSize, 0);
-                    obj.SetActive(true);
-                    BoardTiles[x][y] = obj.GetComponent<Tile>();
+                    var tileObject = Instantiate(TilePrefab);
+                    tileObject.transform.SetParent(transform, false);
+                    tileObject.transform.localPosition = new Vector3((x - 4) * CellSize, (y - 4) * CellSize, 0);
+                    tileObject.SetActive(true);
+                    BoardTiles[x][y] = tileObject.GetComponent<Tile>();
                     BoardTiles[x][y].X = x;
                     BoardTiles[x][y].Y = y;
                 }
