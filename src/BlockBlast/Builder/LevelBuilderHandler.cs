@@ -55,7 +55,7 @@ namespace BlockBlast.Builder
             Create();
         }
 
-        private float BallRadius;
+        private float cellSize;
         private Vector3 WorldSize;
         /// <summary>
         /// Cells are square and sized from the parent's width: a 900-wide parent with sizeX 9 gives
@@ -65,8 +65,8 @@ namespace BlockBlast.Builder
         public void Create()
         {
             WorldSize = CellsParent.GetComponent<RectTransform>().sizeDelta;
-            BallRadius = WorldSize.x / sizeX;
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(BallRadius, BallRadius);
+            cellSize = WorldSize.x / sizeX;
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(cellSize, cellSize);
             CreateGrid(sizeX, sizeY);
         }
 
@@ -77,13 +77,13 @@ namespace BlockBlast.Builder
                 for (int j = 0; j < sizeY; j++)
                 {
                     AllCells.Add(null);
-                    var obj = Instantiate(prefab);
-                    obj.transform.SetParent(CellsParent, false);
-                    var artifact = obj.GetComponent<LevelBuilderCell>();
-                    artifact.SetIndexes(i, j);
-                    AllCells[AllCells.Count - 1] = artifact;
-                    obj.transform.localPosition = GetBrickFirstPosition(i, j);
-                    obj.SetActive(true);
+                    var cellObject = Instantiate(prefab);
+                    cellObject.transform.SetParent(CellsParent, false);
+                    var cell = cellObject.GetComponent<LevelBuilderCell>();
+                    cell.SetIndexes(i, j);
+                    AllCells[AllCells.Count - 1] = cell;
+                    cellObject.transform.localPosition = GetBrickFirstPosition(i, j);
+                    cellObject.SetActive(true);
                 }
             }
         }
@@ -94,8 +94,8 @@ namespace BlockBlast.Builder
         /// </summary>
         private Vector3 GetBrickFirstPosition(float x, float y)
         {
-            float xLoc = (BallRadius * x - (WorldSize.x * .5f)) + BallRadius * .5f;
-            float yLoc = (BallRadius * y - (WorldSize.y * .5f)) + BallRadius * .5f;
+            float xLoc = (cellSize * x - (WorldSize.x * .5f)) + cellSize * .5f;
+            float yLoc = (cellSize * y - (WorldSize.y * .5f)) + cellSize * .5f;
             return new Vector3(xLoc, yLoc);
         }
         #endregion
@@ -249,11 +249,11 @@ namespace BlockBlast.Builder
             }
             #endregion
 
-            int num = 0;
+            int level = 0;
             try
             {
                 // A level field that is not an integer ends the save without writing anything.
-                num = int.Parse(LevelInputField.text);
+                level = int.Parse(LevelInputField.text);
             }
             catch
             {
@@ -266,7 +266,7 @@ namespace BlockBlast.Builder
             json["board"] = ConvertBoardToTileDataJson();
             json["objs"] = ConvertObjectivesToJson();
             json["rules"] = rulesFromUi();
-            SaveAndReadFromFile.instance.WritingToFile(num.ToString(), json.ToString(), path);
+            SaveAndReadFromFile.instance.WritingToFile(level.ToString(), json.ToString(), path);
         }
 
         /// <summary>
@@ -275,15 +275,15 @@ namespace BlockBlast.Builder
         /// </summary>
         public void LoadLevel()
         {
-            int num = 0;
+            int level = 0;
             if (LevelInputField.text.Length > 0)
             {
-                num = int.Parse(LevelInputField.text);
+                level = int.Parse(LevelInputField.text);
             }
             else
                 return;
             var path = Application.dataPath + "/JsonMatchThreeA/";
-            var jsonText = SaveAndReadFromFile.ReadFile(num, path);
+            var jsonText = SaveAndReadFromFile.ReadFile(level, path);
             if (jsonText == "null")//no level
                 return;
             var json = JSON.Parse(jsonText).AsObject;
@@ -309,15 +309,15 @@ namespace BlockBlast.Builder
         /// </summary>
         public void PlayLevel()
         {
-            int num = 0;
+            int level = 0;
             if (LevelInputField.text.Length > 0)
             {
-                num = int.Parse(LevelInputField.text);
+                level = int.Parse(LevelInputField.text);
             }
             else
                 return;
             var path = Application.dataPath + "/JsonMatchThreeA/";
-            var jsonText = SaveAndReadFromFile.ReadFile(num, path);
+            var jsonText = SaveAndReadFromFile.ReadFile(level, path);
             if (jsonText == "null")//no level
                 return;
             var json = JSON.Parse(jsonText).AsObject;
