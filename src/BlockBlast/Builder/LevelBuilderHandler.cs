@@ -130,8 +130,7 @@ namespace BlockBlast.Builder
         /// </summary>
         public static List<ObjectiveData> ConvertJsonToObjectives(JSONClass json)
         {
-            var objectives = GameHandler.GetObjectivesDataFromLevelJson(json);
-            return objectives;
+            return GameHandler.GetObjectivesDataFromLevelJson(json);
         }
 
         /// <summary>
