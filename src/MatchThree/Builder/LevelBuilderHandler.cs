@@ -30,7 +30,7 @@ namespace MatchThree.Builder
         public int RawStart, RawCount;
         public int BotLevelStart;
         public int BotLevelCount;
-        private float BallRadius;
+        private float cellSize;
         private Vector3 WorldSize;
         private void Awake()
         {
@@ -43,10 +43,10 @@ namespace MatchThree.Builder
             WorldSize = CellsParent.GetComponent<RectTransform>().sizeDelta;
             // Cell size is the parent width divided by the column count. For example, a width of
             // 900 gives 100. Rows use the same size.
-            BallRadius = WorldSize.x / x;
+            cellSize = WorldSize.x / x;
 
             // Sized before cloning so every instance inherits it.
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(BallRadius, BallRadius);
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(cellSize, cellSize);
 
             CreateGrid(x, y);
         }
@@ -61,13 +61,13 @@ namespace MatchThree.Builder
                 for (int y = 0; y < sizeY; y++)
                 {
                     AllCells.Add(null);
-                    GameObject prefabTmp = Instantiate(prefab);
-                    prefabTmp.transform.SetParent(CellsParent, false);
-                    LevelBuilderCell cell = prefabTmp.GetComponent<LevelBuilderCell>();
+                    GameObject cellObject = Instantiate(prefab);
+                    cellObject.transform.SetParent(CellsParent, false);
+                    LevelBuilderCell cell = cellObject.GetComponent<LevelBuilderCell>();
                     cell.SetIndexes(x, y);
                     AllCells[AllCells.Count - 1] = cell;
-                    prefabTmp.transform.localPosition = GetBrickFirstPosition(x, y);
-                    prefabTmp.SetActive(true);
+                    cellObject.transform.localPosition = GetBrickFirstPosition(x, y);
+                    cellObject.SetActive(true);
                 }
             }
         }
@@ -77,8 +77,8 @@ namespace MatchThree.Builder
         /// </summary>
         private Vector3 GetBrickFirstPosition(float x, float y)
         {
-            float xPos = BallRadius * x - WorldSize.x * 0.5f + BallRadius * 0.5f;
-            float yPos = BallRadius * y - WorldSize.y * 0.5f + BallRadius * 0.5f;
+            float xPos = cellSize * x - WorldSize.x * 0.5f + cellSize * 0.5f;
+            float yPos = cellSize * y - WorldSize.y * 0.5f + cellSize * 0.5f;
 
             return new Vector3(xPos, yPos, 0);
         }
