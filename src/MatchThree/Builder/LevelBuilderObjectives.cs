@@ -36,126 +36,126 @@ namespace MatchThree.Builder
             int bringDownTypesInput = int.Parse(BringDownTypesInput.text);
             int bringDownTypesCount = int.Parse(BringDownTypesCount.text);
 
-            ObjectiveData objectiveData = null;
+            ObjectiveData bringDown = null;
             for (int i = 0; i < ObjectivesDataList.Count; i++)
             {
                 if (ObjectivesDataList[i].ObjectiveType == GameHandler.LevelObjective.BringDown)
                 {
-                    objectiveData = ObjectivesDataList[i];
+                    bringDown = ObjectivesDataList[i];
                     break;
                 }
             }
-            if (objectiveData == null)
+            if (bringDown == null)
             {
-                objectiveData = new ObjectiveData();
-                ObjectivesDataList.Add(objectiveData);
+                bringDown = new ObjectiveData();
+                ObjectivesDataList.Add(bringDown);
             }
 
-            objectiveData.ObjectiveType = GameHandler.LevelObjective.BringDown;
-            objectiveData.TotalTypes = bringDownTypesInput;
-            objectiveData.TotalCount = bringDownTypesCount;
+            bringDown.ObjectiveType = GameHandler.LevelObjective.BringDown;
+            bringDown.TotalTypes = bringDownTypesInput;
+            bringDown.TotalCount = bringDownTypesCount;
             // On only when both the type count and the amount are positive.
-            objectiveData.IsOn = bringDownTypesInput > 0 && bringDownTypesCount > 0;
+            bringDown.IsOn = bringDownTypesInput > 0 && bringDownTypesCount > 0;
 
 
             int collectColorTypesInput = int.Parse(CollectColorTypesInput.text);
             int collectColorTypesCount = int.Parse(CollectColorTypesCount.text);
 
-            ObjectiveData objectiveData1 = null;
+            ObjectiveData color = null;
             for (int i = 0; i < ObjectivesDataList.Count; i++)
             {
                 if (ObjectivesDataList[i].ObjectiveType == GameHandler.LevelObjective.CollectColor)
                 {
-                    objectiveData1 = ObjectivesDataList[i];
+                    color = ObjectivesDataList[i];
                     break;
                 }
             }
-            if (objectiveData1 == null)
+            if (color == null)
             {
-                objectiveData1 = new ObjectiveData();
-                ObjectivesDataList.Add(objectiveData1);
+                color = new ObjectiveData();
+                ObjectivesDataList.Add(color);
             }
 
-            objectiveData1.ObjectiveType = GameHandler.LevelObjective.CollectColor;
-            objectiveData1.TotalTypes = collectColorTypesInput;
-            objectiveData1.TotalCount = collectColorTypesCount;
-            objectiveData1.IsOn = collectColorTypesInput > 0 && collectColorTypesCount > 0;
+            color.ObjectiveType = GameHandler.LevelObjective.CollectColor;
+            color.TotalTypes = collectColorTypesInput;
+            color.TotalCount = collectColorTypesCount;
+            color.IsOn = collectColorTypesInput > 0 && collectColorTypesCount > 0;
 
 
-            ObjectiveData objectiveData2 = null;
+            ObjectiveData ice = null;
             for (int i = 0; i < ObjectivesDataList.Count; i++)
             {
                 if (ObjectivesDataList[i].ObjectiveType == GameHandler.LevelObjective.CollectIce)
                 {
-                    objectiveData2 = ObjectivesDataList[i];
+                    ice = ObjectivesDataList[i];
                     break;
                 }
             }
-            if (objectiveData2 == null)
+            if (ice == null)
             {
-                objectiveData2 = new ObjectiveData();
-                ObjectivesDataList.Add(objectiveData2);
+                ice = new ObjectiveData();
+                ObjectivesDataList.Add(ice);
             }
 
-            objectiveData2.ObjectiveType = GameHandler.LevelObjective.CollectIce;
-            objectiveData2.IsOn = DestroyIceToggle.isOn;
-            objectiveData2.TotalCount = 0;
+            ice.ObjectiveType = GameHandler.LevelObjective.CollectIce;
+            ice.IsOn = DestroyIceToggle.isOn;
+            ice.TotalCount = 0;
             // The toggle only enables counting. The target is the number of cells with main type
             // 8.
-            if (objectiveData2.IsOn)
+            if (ice.IsOn)
             {
                 int totalCountTemp = 0;
                 for (int i = 0; i < LevelBuilderHandler.instance.AllCells.Count; i++)
                     if (LevelBuilderHandler.instance.AllCells[i].MainType == 8)
                         totalCountTemp++;
-                objectiveData2.TotalCount = totalCountTemp;
+                ice.TotalCount = totalCountTemp;
             }
             // Turned off again when the board has no such cells.
-            objectiveData2.IsOn = objectiveData2.IsOn ? objectiveData2.TotalCount > 0 : false;
+            ice.IsOn = ice.IsOn ? ice.TotalCount > 0 : false;
 
             int boxCollect = int.Parse(DestroyBoxInput.text);
-            ObjectiveData objectiveData3 = null;
+            ObjectiveData box = null;
             for (int i = 0; i < ObjectivesDataList.Count; i++)
             {
                 if (ObjectivesDataList[i].ObjectiveType == GameHandler.LevelObjective.CollectBox)
                 {
-                    objectiveData3 = ObjectivesDataList[i];
+                    box = ObjectivesDataList[i];
                     break;
                 }
             }
-            if (objectiveData3 == null)
+            if (box == null)
             {
-                objectiveData3 = new ObjectiveData();
-                ObjectivesDataList.Add(objectiveData3);
+                box = new ObjectiveData();
+                ObjectivesDataList.Add(box);
             }
-            objectiveData3.ObjectiveType = GameHandler.LevelObjective.CollectBox;
-            objectiveData3.TotalCount = boxCollect;
-            objectiveData3.IsOn = boxCollect > 0;
+            box.ObjectiveType = GameHandler.LevelObjective.CollectBox;
+            box.TotalCount = boxCollect;
+            box.IsOn = boxCollect > 0;
 
-            ObjectiveData objectiveData4 = null;
+            ObjectiveData jelly = null;
             for (int i = 0; i < ObjectivesDataList.Count; i++)
             {
                 if (ObjectivesDataList[i].ObjectiveType == GameHandler.LevelObjective.CollectJelly)
                 {
-                    objectiveData4 = ObjectivesDataList[i];
+                    jelly = ObjectivesDataList[i];
                     break;
                 }
             }
-            if (objectiveData4 == null)
+            if (jelly == null)
             {
-                objectiveData4 = new ObjectiveData();
-                ObjectivesDataList.Add(objectiveData4);
+                jelly = new ObjectiveData();
+                ObjectivesDataList.Add(jelly);
             }
-            objectiveData4.ObjectiveType = GameHandler.LevelObjective.CollectJelly;
+            jelly.ObjectiveType = GameHandler.LevelObjective.CollectJelly;
             // Jelly has no UI control. It is always derived from cells with main type 9 and is on
             // whenever any exist.
-            objectiveData4.TotalCount = 0;
+            jelly.TotalCount = 0;
             for (int i = 0; i < LevelBuilderHandler.instance.AllCells.Count; i++)
             {
                 if (LevelBuilderHandler.instance.AllCells[i].MainType == 9)
-                    objectiveData4.TotalCount++;
+                    jelly.TotalCount++;
             }
-            objectiveData4.IsOn = objectiveData4.TotalCount > 0;
+            jelly.IsOn = jelly.TotalCount > 0;
         }
         /// <summary>
         /// Only types present in the list are written. Fields for absent types keep their previous
