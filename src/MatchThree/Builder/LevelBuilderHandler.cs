@@ -185,7 +185,7 @@ namespace MatchThree.Builder
         {
             for (int i = 1; i <= 203; i++)
             {
-                LevelInputField.text = (i).ToString();
+                LevelInputField.text = i.ToString();
                 LoadLevel();
                 yield return null;
                 SaveLevel();
