@@ -28,7 +28,7 @@ namespace BrickShooter.Builder
 
         public bool BCS;
 
-        private float BallRadius;
+        private float CellSize;
         private Vector3 WorldSize;
 
         public int RawStart;
@@ -53,10 +53,10 @@ namespace BrickShooter.Builder
             WorldSize = (Vector3)CellsParent.GetComponent<RectTransform>().sizeDelta;
             // Square cell size is the smaller of width per column and height per row, so the whole
             // grid fits. A 700x2000 parent gives min(100, 80) = 80.
-            BallRadius = Mathf.Min(WorldSize.x / sizeX, WorldSize.y / sizeY);
+            CellSize = Mathf.Min(WorldSize.x / sizeX, WorldSize.y / sizeY);
 
             // Resizing the prefab before instantiating means every copy inherits the size.
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(BallRadius, BallRadius);
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(CellSize, CellSize);
 
             CreateGrid(sizeX, sizeY);
         }
@@ -73,17 +73,17 @@ namespace BrickShooter.Builder
                     GameObject go = Instantiate(prefab) as GameObject;
                     go.transform.SetParent(CellsParent, false);
 
-                    LevelBuilderCell script = go.GetComponent<LevelBuilderCell>();
-                    script.SetIndexes(x, y);
+                    LevelBuilderCell cell = go.GetComponent<LevelBuilderCell>();
+                    cell.SetIndexes(x, y);
 
                     // AllCells is filled column by column, so index = x*25 + y. That index becomes
                     // the cell's key in the board JSON.
-                    AllCells[AllCells.Count - 1] = script;
+                    AllCells[AllCells.Count - 1] = cell;
 
                     //  start key is bottom left
                     go.transform.localPosition = GetBrickFirstPosition(x, y);
                     go.SetActive(true);
-                    AllCellsXY[x].Add(script);
+                    AllCellsXY[x].Add(cell);
                 }
             }
         }
@@ -92,8 +92,8 @@ namespace BrickShooter.Builder
         {
             // Origin is the parent's centre and each cell is centred in its slot. With size 80 and
             // width 700, x=0 gives 40 - 350 = -310.
-            float _x = BallRadius * (x) - WorldSize.x * 0.5f + BallRadius * 0.5f;
-            float _y = BallRadius * (y) - WorldSize.y * 0.5f + BallRadius * 0.5f;
+            float _x = CellSize * (x) - WorldSize.x * 0.5f + CellSize * 0.5f;
+            float _y = CellSize * (y) - WorldSize.y * 0.5f + CellSize * 0.5f;
 
             return new Vector3(_x, _y, 0);
         }
