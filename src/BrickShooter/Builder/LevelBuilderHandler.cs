@@ -70,7 +70,7 @@ namespace BrickShooter.Builder
                 {
                     AllCells.Add(null);
 
-                    GameObject go = Instantiate(prefab) as GameObject;
+                    GameObject go = Instantiate(prefab);
                     go.transform.SetParent(CellsParent, false);
 
                     LevelBuilderCell cell = go.GetComponent<LevelBuilderCell>();
@@ -100,8 +100,7 @@ namespace BrickShooter.Builder
 
         public static JSONClass ConvertObjectivesToJson()
         {
-            JSONClass json = new JSONClass();
-            return json;
+            return new JSONClass();
         }
 
         public static JSONClass ConvertBoardToTileDataJson()
