@@ -31,15 +31,13 @@ namespace BrickShooter
 				// The area is widened by 0.4 cell per side because GetAreaBlocks compares
 				// strictly. Example: width 3 with cell size 1 takes x within ±1.9, which catches
 				// the columns at ±1 but not ±2.
-				float dif = Board.instance.CellSize * 0.4f;
+				float margin = Board.instance.CellSize * 0.4f;
 				Vector3 center = transform.position;
-				float left = center.x - halfWidth - dif;
-				float right = center.x + halfWidth + dif;
-				// bottom holds the upper y bound and top the lower, matching the topRight,
-				// bottomLeft argument order.
-				float bottom = center.y + halfHighet + dif;
-				float top = center.y - halfHighet - dif;
-				List<Block> blocks = Board.instance.GetAreaBlocks(new Vector2(right, bottom), new Vector2(left, top));
+				float left = center.x - halfWidth - margin;
+				float right = center.x + halfWidth + margin;
+				float top = center.y + halfHighet + margin;
+				float bottom = center.y - halfHighet - margin;
+				List<Block> blocks = Board.instance.GetAreaBlocks(new Vector2(right, top), new Vector2(left, bottom));
 				if (blocks.Count > 0)
 				{
 					for(int i = 0; i < blocks.Count; i++)
