@@ -187,13 +187,13 @@ namespace BrickShooter
 						continue;
 					HighestBlockY = y > HighestBlockY ? y : HighestBlockY;
 					// The prefab index is the type value minus one, since Non has no prefab.
-					Block temp = Instantiate(BlocksPrefabs[(int)(cell.type - 1)]).GetComponent<Block>();
-					temp.transform.SetParent(GridParent);
-					temp.transform.localPosition = GetXYPosition(x, y);
+					Block block = Instantiate(BlocksPrefabs[(int)(cell.type - 1)]).GetComponent<Block>();
+					block.transform.SetParent(GridParent);
+					block.transform.localPosition = GetXYPosition(x, y);
 					// Scales the sprite to fill exactly one cell.
-					temp.transform.localScale = new Vector3(CellSize / temp.GetComponent<SpriteRenderer>().bounds.size.x, CellSize / temp.GetComponent<SpriteRenderer>().bounds.size.y, 0);
-					temp.gameObject.SetActive(true);
-					Blocks[x][y] = temp;
+					block.transform.localScale = new Vector3(CellSize / block.GetComponent<SpriteRenderer>().bounds.size.x, CellSize / block.GetComponent<SpriteRenderer>().bounds.size.y, 0);
+					block.gameObject.SetActive(true);
+					Blocks[x][y] = block;
 					if (cell.type == Block.BlockType.BlockCollect)
 						collect++;
 					// Lives are (y + 3) adjusted by a roll: 0–4 keeps it, 5–6 adds -0.5 of it, 7–9
@@ -207,8 +207,8 @@ namespace BrickShooter
 						multiply = 0.5f;
 					if (rand >= 9 && (cell.type == Block.BlockType.BlockStop || cell.type == Block.BlockType.BlockProjectile))
 						multiply = 1;
-					temp.lives = y + 3 + (int)((y + 3) * multiply);
-					totalLives += (temp.lives + 10);
+					block.lives = y + 3 + (int)((y + 3) * multiply);
+					totalLives += (block.lives + 10);
 				}
 			}
 			GameHandler.instance.collectBlocks = collect;
@@ -282,8 +282,8 @@ namespace BrickShooter
 		{
 			// Starts the grid low enough that the highest row sits at the top visible row.
 			// Example: HighestBlockY 20 gives 20 - 9 + 1 = 12 cells down.
-			float magic = HighestBlockY - boardHighet + 1;
-			Vector3 start = GetBottom() - new Vector3(0, CellSize * magic, 0);
+			float rowsDown = HighestBlockY - boardHighet + 1;
+			Vector3 start = GetBottom() - new Vector3(0, CellSize * rowsDown, 0);
 			GridParent.transform.position = start;
 			Vector3 end = start + new Vector3(0, GetMoveDistance(true), 0);
 			if (Bot.IsActive())
