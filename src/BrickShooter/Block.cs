@@ -131,13 +131,13 @@ namespace BrickShooter
             if (Time.time - lastTextTime > 0.1f)
             {
                 lastTextTime = Time.time;
-                var t = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText).GetComponent<TextNumber>();
+                var hitText = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText).GetComponent<TextNumber>();
                 // Detached so the number stays where it spawned while the block moves.
-                t.transform.SetParent(null);
-                t.gameObject.SetActive(true);
+                hitText.transform.SetParent(null);
+                hitText.gameObject.SetActive(true);
 
-                t.transform.position = transform.position + new Vector3(0, Board.instance.CellSize * 0.6f, 0);
-                t.ShowHit(damage.ToString());
+                hitText.transform.position = transform.position + new Vector3(0, Board.instance.CellSize * 0.6f, 0);
+                hitText.ShowHit(damage.ToString());
             }
         }
 
@@ -165,20 +165,20 @@ namespace BrickShooter
                 return;
             }
             string sound = "Pop";
-            GameObject p = BrickShooterAssets.instance.SmallExplosion;
+            GameObject effect = BrickShooterAssets.instance.SmallExplosion;
             switch (type)
             {
                 case BlockType.BlockCollect:
                 case BlockType.BlockGift:
                     // Collect and gift blocks use the star effect and sound; all others pop.
-                    p = BrickShooterAssets.instance.StarExplosion;
+                    effect = BrickShooterAssets.instance.StarExplosion;
                     sound = "StarAchived";
                     break;
                 default:
                     break;
             }
             Audio.instance.playSound(sound);
-            GameObject go = ReferanceHandler.Get(p);
+            GameObject go = ReferanceHandler.Get(effect);
             go.transform.position = transform.position;
             go.SetActive(true);
         }
