@@ -26,18 +26,18 @@ namespace BrickShooter.Builder
         }
 
         /// <summary>
-        /// Clears every cell, regroups the cells by x, runs the placers, then redraws every cell.
+        /// Clears every cell, regroups the cells by y, runs the placers, then redraws every cell.
         /// </summary>
         private void PlaceRandomObjects()
         {
-            var tmpLines = LevelBuilderHandler.instance.AllCellsXY;
+            var columns = LevelBuilderHandler.instance.AllCellsXY;
             var rows = new List<List<LevelBuilderCell>>();
 
-            for (var y = 0; y < tmpLines.Count; y++)
+            for (var x = 0; x < columns.Count; x++)
             {
-                for (var x = 0; x < tmpLines[y].Count; x++)
+                for (var y = 0; y < columns[x].Count; y++)
                 {
-                    var cell = tmpLines[y][x];
+                    var cell = columns[x][y];
 
                     // Every cell is reset to Non first, so the brick counts in CreateRandomBlocks
                     // only see bricks placed during this run.
@@ -46,19 +46,19 @@ namespace BrickShooter.Builder
                 }
             }
 
-            // AllCellsXY is indexed [y][x]; this builds rows indexed [x][y], so every method below
-            // treats each x as one "row". Lines of unequal length are handled by adding lists on
+            // AllCellsXY is indexed [x][y]; this builds rows indexed [y][x], so every method below
+            // works on rows of equal y. Columns of unequal length are handled by adding lists on
             // demand.
-            for (var y = 0; y < tmpLines.Count; y++)
+            for (var x = 0; x < columns.Count; x++)
             {
-                for (var x = 0; x < tmpLines[y].Count; x++)
+                for (var y = 0; y < columns[x].Count; y++)
                 {
-                    if (rows.Count <= x)
+                    if (rows.Count <= y)
                     {
                         rows.Add(new List<LevelBuilderCell>());
                     }
 
-                    rows[x].Add(tmpLines[y][x]);
+                    rows[y].Add(columns[x][y]);
                 }
             }
 
@@ -77,11 +77,11 @@ namespace BrickShooter.Builder
 
             // Graphics are refreshed only after all placers finish, so intermediate types are
             // never drawn.
-            for (var i = 0; i < tmpLines.Count; i++)
+            for (var i = 0; i < columns.Count; i++)
             {
-                for (var j = 0; j < tmpLines[i].Count; j++)
+                for (var j = 0; j < columns[i].Count; j++)
                 {
-                    var cell = tmpLines[i][j];
+                    var cell = columns[i][j];
 
                     cell.SetGraphics();
                 }
@@ -94,20 +94,20 @@ namespace BrickShooter.Builder
         /// </summary>
         private void CreateRandomBlocks(List<List<LevelBuilderCell>> rows)
         {
-            for (var x = 0; x < rows.Count; x++)
+            for (var r = 0; r < rows.Count; r++)
             {
                 var maxBricksInRow = 15;
                 var minBricksInRow = 7;
                 int bricksInRow;
                 var blockCount = 0;
 
-                // Counts bricks in rows x-2 and x-1. For x of 0 or 1 the start index is negative,
+                // Counts bricks in rows r-2 and r-1. For r of 0 or 1 the start index is negative,
                 // so the condition fails at once and blockCount stays 0.
-                for (var i = x - 2; i < x && i >= 0; i++)
+                for (var i = r - 2; i < r && i >= 0; i++)
                 {
-                    for (var y = 0; y < rows[i].Count; y++)
+                    for (var c = 0; c < rows[i].Count; c++)
                     {
-                        var cell = rows[i][y];
+                        var cell = rows[i][c];
 
                         if (cell.MainType != Block.BlockType.Non)
                         {
@@ -137,9 +137,9 @@ namespace BrickShooter.Builder
 
                 var cols = new List<LevelBuilderCell>();
 
-                for (var y = 0; y < rows[x].Count; y++)
+                for (var c = 0; c < rows[r].Count; c++)
                 {
-                    var cell = rows[x][y];
+                    var cell = rows[r][c];
 
                     cols.Add(cell);
                 }
@@ -148,9 +148,9 @@ namespace BrickShooter.Builder
                 // just ends up full.
                 while (bricksInRow > 0 && cols.Count > 0)
                 {
-                    var block = UnityEngine.Random.Range(0, cols.Count);
-                    var cell = cols[block];
-                    cols.RemoveAt(block);
+                    var col = UnityEngine.Random.Range(0, cols.Count);
+                    var cell = cols[col];
+                    cols.RemoveAt(col);
                     cell.SetMainType(Block.BlockType.Block);
                     bricksInRow--;
                 }
@@ -707,9 +707,9 @@ namespace BrickShooter.Builder
                         };
 
                         // Each of the three bomb types is equally likely.
-                        var type = UnityEngine.Random.Range(0, types.Length);
+                        var typeIndex = UnityEngine.Random.Range(0, types.Length);
 
-                        cell.SetMainType(types[type]);
+                        cell.SetMainType(types[typeIndex]);
 
                         ballsCount--;
                     }
@@ -786,9 +786,9 @@ namespace BrickShooter.Builder
                             Block.BlockType.Triangle3,
                             Block.BlockType.Triangle4,
                         };
-                        var type = UnityEngine.Random.Range(0, types.Length);
+                        var typeIndex = UnityEngine.Random.Range(0, types.Length);
 
-                        cell.SetMainType(types[type]);
+                        cell.SetMainType(types[typeIndex]);
 
                         ballsCount--;
                     }
