@@ -10,7 +10,7 @@ namespace BrickShooter
     {
         private Vector3 showV;
 
-        private bool showT;
+        private bool shown;
 
         public void Show()
         {
@@ -20,7 +20,7 @@ namespace BrickShooter
             }
 
             // Repeated Show calls are ignored until Hide runs.
-            if (showT)
+            if (shown)
             {
                 return;
             }
@@ -41,7 +41,7 @@ namespace BrickShooter
                 return;
             }
 
-            if (!showT)
+            if (!shown)
             {
                 return;
             }
@@ -49,7 +49,7 @@ namespace BrickShooter
             this.showV = this.showV.x < 0.00001f ? this.transform.localScale : this.showV;
 
             // Coroutines cannot start on an inactive object; it counts as hidden.
-            if (!gameObject.activeInHierarchy) { showT = false; return; }
+            if (!gameObject.activeInHierarchy) { shown = false; return; }
 
             StartCoroutine(ShowHideC(false));
         }
@@ -57,7 +57,7 @@ namespace BrickShooter
         private IEnumerator ShowHideC(bool show)
         {
             // Set before the first frame so the Show and Hide guards see the new state at once.
-            showT = show;
+            shown = show;
 
             var startTime = Time.time;
             var normalize = 0f;
