@@ -224,16 +224,16 @@ namespace BrickShooter
         {
             int count = 10;
             float radius = 1f;
-            float triMultiply = radius * 1f - multiply;
-            point *= triMultiply;
+            float centreScale = radius * 1f - multiply;
+            point *= centreScale;
             startAngle = startAngle / 180f * Mathf.PI;
             float smallRotationAngle = -Mathf.PI / 2;
             // The negative step walks clockwise to keep the outline order. Nine gaps give ten
             // points with both ends on the square's edges.
-            float angle = smallRotationAngle / (count - 1);
+            float angleStep = smallRotationAngle / (count - 1);
             for (int i = 0; i < count; i++)
             {
-                float newAngle = startAngle + angle * i;
+                float newAngle = startAngle + angleStep * i;
                 float x = radius * Mathf.Cos(newAngle);
                 float y = radius * Mathf.Sin(newAngle);
                 Vector2 newPoint = new Vector2(x, y) * multiply + new Vector2(point.x, point.y);
