@@ -11,7 +11,7 @@ namespace BrickBreaker
         public static LevelBuilderGridBrick instance;
         public RectTransform BallsParent;
         public GameObject prefab;
-        float BallRadius;
+        float CellWidth;
         Vector3 WorldSize;
 
         public List<LevelBuilderBrickCell> AllCells = new List<LevelBuilderBrickCell>();
@@ -28,8 +28,8 @@ namespace BrickBreaker
             WorldSize = BallsParent.GetComponent<RectTransform>().sizeDelta;
             // Cell width is the parent width over the column count, and height is half that. A
             // 550-wide parent gives 50 by 25 cells, matching the brick shape.
-            BallRadius = WorldSize.x / XCount;
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(BallRadius, BallRadius / 2);
+            CellWidth = WorldSize.x / XCount;
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(CellWidth, CellWidth / 2);
             CreateGrid(XCount, YCount);
         }
 
@@ -41,14 +41,14 @@ namespace BrickBreaker
                 {
                     // AllCells is column-major, so a cell's index is x * YCount + y.
                     AllCells.Add(null);
-                    var Ball = GameObject.Instantiate(prefab);
+                    var cellObject = GameObject.Instantiate(prefab);
                     // Passing false keeps the prefab's local size under the UI parent.
-                    Ball.transform.SetParent(BallsParent, false);
-                    LevelBuilderBrickCell cell = Ball.GetComponent<LevelBuilderBrickCell>();
+                    cellObject.transform.SetParent(BallsParent, false);
+                    LevelBuilderBrickCell cell = cellObject.GetComponent<LevelBuilderBrickCell>();
                     cell.SetIndexes(i, j);
                     AllCells[AllCells.Count - 1] = cell;
-                    Ball.transform.localPosition = GetBrickFirstPosition(i, j);
-                    Ball.SetActive(true);
+                    cellObject.transform.localPosition = GetBrickFirstPosition(i, j);
+                    cellObject.SetActive(true);
                 }
             }
         }
@@ -59,8 +59,8 @@ namespace BrickBreaker
         /// </summary>
         Vector3 GetBrickFirstPosition(float x, float y)
         {
-            float xpos = BallRadius * x - WorldSize.x * 0.5f;
-            float ypos = -(BallRadius * 0.5f * y);
+            float xpos = CellWidth * x - WorldSize.x * 0.5f;
+            float ypos = -(CellWidth * 0.5f * y);
             return new Vector3(xpos, ypos, 0);
         }
     }
