@@ -20,7 +20,7 @@ namespace BubbleShooter
 
         public GameObject prefab;
 
-        private float BallRadius;
+        private float CellSize;
         private Vector3 WorldSize;
 
         private float TopMoveY;
@@ -39,17 +39,17 @@ namespace BubbleShooter
             int lenghtY = 50;
 
             WorldSize = BallsParent.GetComponent<RectTransform>().sizeDelta;
-            BallRadius = WorldSize.x / lenghtX;
+            CellSize = WorldSize.x / lenghtX;
 
             TopMoveY = BallsParent.localPosition.y;
-            // The scroll range spans 34 rows (50 - 16) at 0.85 * BallRadius each. For example,
-            // BallRadius 100 puts BottomMoveY 2890 below TopMoveY.
-            BottomMoveY = BallsParent.localPosition.y - (BallRadius * 0.85f) * (lenghtY - 16);
+            // The scroll range spans 34 rows (50 - 16) at 0.85 * CellSize each. For example,
+            // CellSize 100 puts BottomMoveY 2890 below TopMoveY.
+            BottomMoveY = BallsParent.localPosition.y - (CellSize * 0.85f) * (lenghtY - 16);
 
             GridSlider.onValueChanged.AddListener(OnSliderMovment);
 
             // Cell size comes from the parent width. A 1000-wide parent gives 100 x 100 cells.
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(BallRadius, BallRadius);
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(CellSize, CellSize);
             CreateGrid(lenghtX, lenghtY);
         }
 
@@ -118,8 +118,8 @@ namespace BubbleShooter
         /// </summary>
         Vector3 GetBallFirstPosition(float x, float y)
         {
-            float posX = (y % 2 == 0 ? BallRadius * 0.5f : 0) + BallRadius * x - WorldSize.x * 0.5f; ;
-            float posY = -1 * (BallRadius * 0.85f) * y;
+            float posX = (y % 2 == 0 ? CellSize * 0.5f : 0) + CellSize * x - WorldSize.x * 0.5f;
+            float posY = -1 * (CellSize * 0.85f) * y;
 
             return new Vector3(posX, posY, 0);
         }
