@@ -144,8 +144,8 @@ namespace BubbleShooter
         /// </summary>
         public int SearchUnconnectedBalls()
         {
-            List<List<LevelBuilderGridCell>> allDis = new List<List<LevelBuilderGridCell>>();
-            bool botContainsBalls = false;
+            List<List<LevelBuilderGridCell>> groups = new List<List<LevelBuilderGridCell>>();
+            bool topRowHasBalls = false;
 
             for (int i = 0; i < AllCells.Count; i++)
             {
@@ -154,14 +154,14 @@ namespace BubbleShooter
                 if (AllCells[i].MainType == 0) continue;
 
                 if (AllCells[i].IndexY == 1)
-                    botContainsBalls = true;
+                    topRowHasBalls = true;
 
-                AddToGroups(AllCells[i], allDis);
+                AddToGroups(AllCells[i], groups);
             }
 
-            CombineGroups(allDis);
+            CombineGroups(groups);
 
-            return botContainsBalls ? allDis.Count : 0;
+            return topRowHasBalls ? groups.Count : 0;
         }
 
         /// <summary>
@@ -196,9 +196,9 @@ namespace BubbleShooter
             }
             else
             {
-                List<LevelBuilderGridCell> tempDi = new List<LevelBuilderGridCell>();
-                tempDi.Add(ball);
-                groups.Add(tempDi);
+                List<LevelBuilderGridCell> newGroup = new List<LevelBuilderGridCell>();
+                newGroup.Add(ball);
+                groups.Add(newGroup);
             }
 
         }
