@@ -87,9 +87,9 @@ namespace BubbleShooter
         static List<int> Neighbors(int c)
         {
             int x = c / 50, y = c % 50;
-            int kk = y % 2 == 0 ? 0 : -1;
+            int rowShift = y % 2 == 0 ? 0 : -1;
             var list = new List<int>();
-            int[] xs = { x - 1, x + 1, x + kk, x + kk + 1, x + kk, x + kk + 1 };
+            int[] xs = { x - 1, x + 1, x + rowShift, x + rowShift + 1, x + rowShift, x + rowShift + 1 };
             int[] ys = { y, y, y - 1, y - 1, y + 1, y + 1 };
             for (int i = 0; i < 6; i++)
             {

@@ -95,13 +95,13 @@ namespace BubbleShooter
 
         /// <summary>
         /// Even rows sit half a cell right, so their neighbors in the rows above and below are
-        /// columns x and x+1; odd rows use x-1 and x. kkk is the lowest allowed column: it is 1 on
+        /// columns x and x+1; odd rows use x-1 and x. minX is the lowest allowed column: it is 1 on
         /// even rows because odd rows have no column-0 cell.
         /// </summary>
         public void SetNeighbors(int x, int y)
         {
-            int kk = y % 2 == 0 ? 0 : -1;  //kk --> just like k but check what kind of row we are on
-            int kkk = y % 2 == 0 ? 1 : 0;
+            int rowShift = y % 2 == 0 ? 0 : -1;  //rowShift --> column shift for the kind of row we are on
+            int minX = y % 2 == 0 ? 1 : 0;
 
             if (x > 0)    
                 Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x - 1][y]);
@@ -110,17 +110,17 @@ namespace BubbleShooter
             if(x < LevelBuilderGrid.instance.AllCellsDic.Count -1)    
                 Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + 1][y]);
 
-            if(x + kk >= kkk && x + kk < LevelBuilderGrid.instance.AllCellsDic.Count && y + 1 <  LevelBuilderGrid.instance.AllCellsDic[x].Count)    
-                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + kk][y + 1]);
+            if(x + rowShift >= minX && x + rowShift < LevelBuilderGrid.instance.AllCellsDic.Count && y + 1 <  LevelBuilderGrid.instance.AllCellsDic[x].Count)    
+                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + rowShift][y + 1]);
 
-            if(x + kk + 1 >= kkk && x + kk +1 < LevelBuilderGrid.instance.AllCellsDic.Count && y + 1 < LevelBuilderGrid.instance.AllCellsDic[x].Count)    
-                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + kk + 1][y + 1]);
+            if(x + rowShift + 1 >= minX && x + rowShift +1 < LevelBuilderGrid.instance.AllCellsDic.Count && y + 1 < LevelBuilderGrid.instance.AllCellsDic[x].Count)    
+                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + rowShift + 1][y + 1]);
 
-            if(x + kk >= kkk && x + kk < LevelBuilderGrid.instance.AllCellsDic.Count && y - 1 >= 0)    
-                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + kk][y - 1]);
+            if(x + rowShift >= minX && x + rowShift < LevelBuilderGrid.instance.AllCellsDic.Count && y - 1 >= 0)    
+                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + rowShift][y - 1]);
 
-            if(x + kk + 1 >= kkk && x + kk + 1 < LevelBuilderGrid.instance.AllCellsDic.Count && y - 1 >= 0)    
-                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + kk + 1][y - 1]);
+            if(x + rowShift + 1 >= minX && x + rowShift + 1 < LevelBuilderGrid.instance.AllCellsDic.Count && y - 1 >= 0)    
+                Neighbors.Add(LevelBuilderGrid.instance.AllCellsDic[x + rowShift + 1][y - 1]);
         }
     }
 }
