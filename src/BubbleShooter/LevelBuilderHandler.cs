@@ -58,11 +58,11 @@ namespace BubbleShooter
         /// </summary>
         void EvaluateBotPreformance()
         {
-            bool check = true;
-            if (BotHandler.BotMoves == null) check = false;
-            else if (BotHandler.BotMoves.Count == 0) check = false;
+            bool hasBotResults = true;
+            if (BotHandler.BotMoves == null) hasBotResults = false;
+            else if (BotHandler.BotMoves.Count == 0) hasBotResults = false;
 
-            if (!check)
+            if (!hasBotResults)
             {
                 if (GameHandler.CurrentLevel > 0 && UserId > 0)
                 {
@@ -317,9 +317,9 @@ namespace BubbleShooter
             {
                 Data = new LevelData();
                 Data.Level = i;
-                bool c = Data.LoadFromPath(Data.Level, true, "/Resources/JsonBblAfterBot/");
+                bool loaded = Data.LoadFromPath(Data.Level, true, "/Resources/JsonBblAfterBot/");
 
-                if (!c)
+                if (!loaded)
                 {
                     continue;
                 }
