@@ -371,28 +371,28 @@ namespace BubbleShooter
                     B_Obj = null;
                 }
 
-                bool rand = count % 2 == 0;
-                bool test = true;
+                bool takeAfterBot = count % 2 == 0;
+                bool anyLeft = true;
                 
-                // A_Obj or B_Obj is read only when its load succeeded. A missing source flips rand
-                // to the other one, and if both are missing, test ends false and the loop stops.
-                if(rand && !isAppear2)
+                // A_Obj or B_Obj is read only when its load succeeded. A missing source flips
+                // takeAfterBot; if both are missing, anyLeft ends false and the loop stops.
+                if(takeAfterBot && !isAppear2)
                 {
-                    rand = false;
+                    takeAfterBot = false;
                 }
-                if(!rand && !isAppear1)
-                    rand = true;
+                if(!takeAfterBot && !isAppear1)
+                    takeAfterBot = true;
 
-                if(rand && !isAppear2)
+                if(takeAfterBot && !isAppear2)
                 {
-                    test = false;
+                    anyLeft = false;
                 }
-                if(!rand && !isAppear1)
-                    test = true;
+                if(!takeAfterBot && !isAppear1)
+                    anyLeft = true;
 
-                if(test)
+                if(anyLeft)
                 {
-                    if(rand)
+                    if(takeAfterBot)
                     {
                         Data.Json = B_Obj.Json;
                         B++;
