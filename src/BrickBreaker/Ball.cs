@@ -10,11 +10,11 @@ namespace BrickBreaker
         void OnEnable()
         {
             Body = GetComponent<Rigidbody2D>();
-            Vector3 s = transform.localScale;
+            Vector3 scale = transform.localScale;
             // Makes the ball's rendered width equal one brick height, which is half a brick width.
-            s.x *= BricksHandler.instnace.BrickSize.y / GetComponent<SpriteRenderer>().bounds.size.x;
-            s.y = s.x;
-            transform.localScale = s;
+            scale.x *= BricksHandler.instnace.BrickSize.y / GetComponent<SpriteRenderer>().bounds.size.x;
+            scale.y = scale.x;
+            transform.localScale = scale;
             Body.velocity = transform.up * Speed;
         }
 
@@ -29,15 +29,15 @@ namespace BrickBreaker
                 transform.up = Direction;
                 if (hit.collider.tag == "Paddle")
                 {
-                    Vector3 v = transform.position;
+                    Vector3 aimPoint = transform.position;
                     // Mirrors the ball's offset from the paddle centre and aims one unit up or
                     // down. An offset of 0.3 gives direction (0.6, 1), so edge hits leave at
                     // steeper angles.
-                    v.x = Mathf.Abs(hit.transform.position.x - transform.position.x) * 2;
-                    v.x = transform.position.x > hit.transform.position.x ? v.x : -v.x;
-                    v.x += transform.position.x;
-                    v += hit.transform.position.y < transform.position.y ? Vector3.up : -Vector3.up;
-                    Direction = v - transform.position;
+                    aimPoint.x = Mathf.Abs(hit.transform.position.x - transform.position.x) * 2;
+                    aimPoint.x = transform.position.x > hit.transform.position.x ? aimPoint.x : -aimPoint.x;
+                    aimPoint.x += transform.position.x;
+                    aimPoint += hit.transform.position.y < transform.position.y ? Vector3.up : -Vector3.up;
+                    Direction = aimPoint - transform.position;
 
                 }
                 else if (hit.collider.tag == "Brick")
