@@ -39,7 +39,7 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
 
-        // The stand-in's own: a plain material for the host to put in inspector fields.
+        // Unity has no such constructor: a plain material for the host to put in inspector fields.
         public Material() { }
 
         public Material(Material source)

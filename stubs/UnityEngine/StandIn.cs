@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: the player loop, Time, Input, KeyCode and SceneManager. The class StandIn is the
-// stand-in's own (the host steps frames, sets input and builds scenes through it); the scripts never call it.
+// Stand-in for the Unity engine: the player loop, Time, Input, KeyCode and SceneManager. The class StandIn is not
+// Unity's: the host steps frames, sets input and builds scenes through it; the scripts never call it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
