@@ -126,7 +126,7 @@ public class BlastEditorTests
         Assert.Equal(9, M(editor, 1, 1));
         Assert.Equal(1, M(editor, 8, 8));
         Assert.Equal(new[] { "2", "15", "4", "12" }, new[] { "CollectColorTypesInput", "CollectColorTypesCount", "DestroyBoxInput", "Moves" }
-            .Select(n => (string)Host.Find("Canvas/Fields/" + n).GetComponent<UnityEngine.UI.InputField>().text));
+            .Select(n => Host.Find("Canvas/Fields/" + n).GetComponent<UnityEngine.UI.InputField>().text));
         Assert.False(Host.Find("Canvas/Fields/DestroyIceToggle").GetComponent<UnityEngine.UI.Toggle>().isOn);
 
         Run("click Editor PlayLevel", "frames 2");
@@ -179,7 +179,7 @@ public class BlastEditorTests
     [InlineData("MatchThreeBuilder", "JsonMatchThreeA/")]
     public void CreateRawLevelsRewritesLevelsOneTo203(string scene, string folder)
     {
-        var editor = Start(scene);
+        Start(scene);
         Box(0, 0, 0, 0);
         Run("click Editor SetCellMainTypeOnClick 7", "set Editor CreateRaw true");
         Field("Level", 3);

@@ -82,7 +82,7 @@ public class BlastGameTests
     [Fact]
     public void LevelIsLostWhenTheMovesRunOut()
     {
-        var game = Play(Level(1, 1, (x, y) => 1, (1, 1000, 1)));
+        Play(Level(1, 1, (x, y) => 1, (1, 1000, 1)));
         Host.Exec("seconds 3");
         Tap(0, 0);
         Assert.False(result);
