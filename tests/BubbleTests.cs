@@ -129,10 +129,10 @@ public class BubbleTests
     [Fact]
     public async System.Threading.Tasks.Task LoadWebStoresOnAndLoadsFromTheLevelServer()
     {
-        var port = new TcpListener(IPAddress.Loopback, 0);
-        port.Start();
-        var url = "http://localhost:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
-        port.Stop();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var url = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+        listener.Stop();
         var handler = Editor();
         var server = Process.Start(new ProcessStartInfo("dotnet")
             { ArgumentList = { Path.Combine(AppContext.BaseDirectory, "LevelServer.dll"), url, assets + "/server" }, RedirectStandardOutput = true });
