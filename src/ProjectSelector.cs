@@ -320,13 +320,13 @@ public class ProjectSelector : MonoBehaviour
         }
         // Enums are stored as their integer values, so reordering Acc or GameType changes what
         // existing files load as.
-        var data = instance.ProjectId.ToString() + '^' + instance.GuiId + '^' + instance.BubblesId
-                        + '^' + instance.BackgroundId
-                 + '^' + instance.ProductName + '^' + instance.PackageIdAndroid + '^' + instance.ChartboostId
-                 + '^' + instance.ChartboostSecret + '^' + instance.GoogleIAP + '^' + instance.IconId
+        var data = instance.ProjectId.ToString() + '^' + instance.GuiId.ToString() + '^' + instance.BubblesId.ToString()
+                        + '^' + instance.BackgroundId.ToString()
+                 + '^' + instance.ProductName.ToString() + '^' + instance.PackageIdAndroid.ToString() + '^' + instance.ChartboostId.ToString()
+                 + '^' + instance.ChartboostSecret.ToString() + '^' + instance.GoogleIAP.ToString() + '^' + instance.IconId.ToString()
                  + '^' + instance.VersionCode.ToString() + '^' + ((int)instance.GameAcount).ToString()
-                 + '^' + ((int)instance.CurrentGameType).ToString() + '^' + instance.ItemsId
-                 + '^' + instance.PathId + '^' + instance.MaxLevels.ToString()+'^'+instance.GuiType;
+                 + '^' + ((int)instance.CurrentGameType).ToString() + '^' + instance.ItemsId.ToString()
+                 + '^' + instance.PathId.ToString() + '^' + instance.MaxLevels.ToString()+'^'+instance.GuiType.ToString();
 
         instance.WritingToFile(instance.ProjectId, data);
     }
