@@ -55,7 +55,7 @@ namespace BlockBlast.Builder
             Create();
         }
 
-        private float cellSize;
+        private float CellSize;
         private Vector3 WorldSize;
         /// <summary>
         /// Cells are square and sized from the parent's width: a 900-wide parent with sizeX 9 gives
@@ -65,8 +65,8 @@ namespace BlockBlast.Builder
         public void Create()
         {
             WorldSize = CellsParent.GetComponent<RectTransform>().sizeDelta;
-            cellSize = WorldSize.x / sizeX;
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(cellSize, cellSize);
+            CellSize = WorldSize.x / sizeX;
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(CellSize, CellSize);
             CreateGrid(sizeX, sizeY);
         }
 
@@ -94,8 +94,8 @@ namespace BlockBlast.Builder
         /// </summary>
         private Vector3 GetBrickFirstPosition(float x, float y)
         {
-            float xLoc = (cellSize * x - (WorldSize.x * .5f)) + cellSize * .5f;
-            float yLoc = (cellSize * y - (WorldSize.y * .5f)) + cellSize * .5f;
+            float xLoc = (CellSize * x - (WorldSize.x * .5f)) + CellSize * .5f;
+            float yLoc = (CellSize * y - (WorldSize.y * .5f)) + CellSize * .5f;
             return new Vector3(xLoc, yLoc);
         }
         #endregion

@@ -30,7 +30,7 @@ namespace MatchThree.Builder
         public int RawStart, RawCount;
         public int BotLevelStart;
         public int BotLevelCount;
-        private float cellSize;
+        private float CellSize;
         private Vector3 WorldSize;
         private void Awake()
         {
@@ -43,10 +43,10 @@ namespace MatchThree.Builder
             WorldSize = CellsParent.GetComponent<RectTransform>().sizeDelta;
             // Cell size is the parent width divided by the column count. For example, a width of
             // 900 gives 100. Rows use the same size.
-            cellSize = WorldSize.x / x;
+            CellSize = WorldSize.x / x;
 
             // Sized before cloning so every instance inherits it.
-            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(cellSize, cellSize);
+            prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(CellSize, CellSize);
 
             CreateGrid(x, y);
         }
@@ -77,8 +77,8 @@ namespace MatchThree.Builder
         /// </summary>
         private Vector3 GetBrickFirstPosition(float x, float y)
         {
-            float xPos = cellSize * x - WorldSize.x * 0.5f + cellSize * 0.5f;
-            float yPos = cellSize * y - WorldSize.y * 0.5f + cellSize * 0.5f;
+            float xPos = CellSize * x - WorldSize.x * 0.5f + CellSize * 0.5f;
+            float yPos = CellSize * y - WorldSize.y * 0.5f + CellSize * 0.5f;
 
             return new Vector3(xPos, yPos, 0);
         }
@@ -97,8 +97,8 @@ namespace MatchThree.Builder
                 obj["ObjectiveType"] = ((int)objectives[i].ObjectiveType).ToString();
                 obj["mainType"] = ((int)objectives[i].mainType).ToString();
                 obj["subType"] = ((int)objectives[i].subType).ToString();
-                obj["TotalCount"] = (objectives[i].TotalCount).ToString();
-                obj["TotalTypes"] = (objectives[i].TotalTypes).ToString();
+                obj["TotalCount"] = objectives[i].TotalCount.ToString();
+                obj["TotalTypes"] = objectives[i].TotalTypes.ToString();
 
                 res.Add(i.ToString(), obj);
             }
