@@ -11,7 +11,7 @@ public class BrickShooterTests
 {
     string assets;
 
-    string File(int level) { return Path.Combine(assets, "BrickShooter", "JsonBrickShooter", "level" + level + ".txt"); }
+    string LevelFile(int level) { return Path.Combine(assets, "BrickShooter", "JsonBrickShooter", "level" + level + ".txt"); }
 
     static void Run(params string[] lines)
     {
@@ -49,7 +49,7 @@ public class BrickShooterTests
             cell["M"] = ((int)c.type).ToString();
         }
         json["rules"]["moves"] = moves.ToString();
-        System.IO.File.WriteAllText(File(level), json.ToString());
+        File.WriteAllText(LevelFile(level), json.ToString());
         Run("set Level text " + level, "click Editor PlayLevel", "seconds 5");
     }
 
@@ -81,9 +81,9 @@ public class BrickShooterTests
         Assert.True(cell.front.gameObject.activeSelf);
 
         Run("set Level text abc", "click Editor SaveLevel 0", "set Level text 10001", "click Editor SaveLevel 0");
-        Assert.Equal(new[] { "level1.txt" }, Directory.GetFiles(Path.GetDirectoryName(File(0))).Select(Path.GetFileName));
+        Assert.Equal(new[] { "level1.txt" }, Directory.GetFiles(Path.GetDirectoryName(LevelFile(0))).Select(Path.GetFileName));
         Run("set Level text 7", "set Moves text 12", "set Score text 300", "click Editor SaveLevel 0");
-        var saved = JSON.Parse(System.IO.File.ReadAllText(File(7)));
+        var saved = JSON.Parse(File.ReadAllText(LevelFile(7)));
         Assert.Equal(3, saved["board"].Count);
         Assert.Equal("12", saved["rules"]["moves"].Value);
 
@@ -92,7 +92,7 @@ public class BrickShooterTests
         Assert.Equal(Block.BlockType.BlockCollect, editor.AllCellsXY[0][0].MainType);
         Assert.Equal("12", editor.MovesInputField.text);
 
-        System.IO.File.WriteAllText(File(8), "{\"board\":{},\"rules\":{\"moves\":\"5\",\"score\":\"1\"},\"bd\":{\"minm\":\"23\",\"mins\":\"150\"}}");
+        File.WriteAllText(LevelFile(8), "{\"board\":{},\"rules\":{\"moves\":\"5\",\"score\":\"1\"},\"bd\":{\"minm\":\"23\",\"mins\":\"150\"}}");
         Run("set Editor BCS true", "set Level text 8", "click Editor LoadLevel");
         Assert.Equal("22", editor.MovesInputField.text);
         Assert.Equal("150", editor.ScoreInputField.text);
@@ -111,7 +111,7 @@ public class BrickShooterTests
         Run("set Editor RawStart 20", "set Editor RawCount 2", "click Editor CreateRawLevels", "frames 10");
         for (int level = 20; level <= 22; level++)
         {
-            var json = JSON.Parse(System.IO.File.ReadAllText(File(level)));
+            var json = JSON.Parse(File.ReadAllText(LevelFile(level)));
             Assert.True(json["board"].Count > 7);
             // At most one collect block a group of six rows and one gift a group of three: 25 rows.
             var types = Enumerable.Range(0, json["board"].Count).Select(i => (Block.BlockType)int.Parse(json["board"].AsObject[i]["M"].Value)).ToList();
@@ -119,9 +119,9 @@ public class BrickShooterTests
             Assert.InRange(types.Count(t => t == Block.BlockType.BlockGift), 1, 9);
             Assert.InRange(int.Parse(json["rules"]["moves"].Value), 18, 28);
         }
-        Assert.False(System.IO.File.Exists(File(23)));
+        Assert.False(File.Exists(LevelFile(23)));
         Run("set Editor RawStart 8", "click Editor CreateRawLevels", "frames 10");
-        Assert.False(System.IO.File.Exists(File(8)));
+        Assert.False(File.Exists(LevelFile(8)));
     }
 
     [Fact]
@@ -206,14 +206,14 @@ public class BrickShooterTests
     {
         StartEditor();
         foreach (var level in new[] { 5, 6, 7 })
-            System.IO.File.Copy(File(1), File(level));
+            File.Copy(LevelFile(1), LevelFile(level));
         Run("set Bot active true", "set Editor BotLevelStart 5", "set Editor BotLevelCount 2", "click Bot BotPlay");
         for (int i = 0; i < 300 && !StandIn.Logs.Contains("BOT Finish "); i++)
             Run("seconds 1");
         foreach (var level in new[] { 5, 6 })
         {
             var line = StandIn.Logs.Single(l => l.StartsWith("BOT Level " + level + " "));
-            var moves = JSON.Parse(System.IO.File.ReadAllText(File(level)))["rules"]["moves"].Value;
+            var moves = JSON.Parse(File.ReadAllText(LevelFile(level)))["rules"]["moves"].Value;
             Assert.EndsWith(" avrg " + moves, line);
         }
         Assert.Equal(20, StandIn.Logs.Count(l => l.StartsWith("BrickShooter level")));
